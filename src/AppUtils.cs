@@ -106,7 +106,7 @@ public class AppUtils
     /// Converts the int tab to its decimal text (7 becomes "7") and forwards it to the string
     /// overload.
     /// </summary>
-    public static void Upload101(string operationCode, string statisticsObject, string entrance, int tabId, bool success)
+    public static void Upload101(string operationCode, string statisticsObject, string entrance, int tabId, bool success = true)
     {
         var tabStr = tabId + string.Empty;
         Upload101(operationCode, statisticsObject, entrance, tabStr, success);
@@ -116,7 +116,7 @@ public class AppUtils
     /// Forwards one 101-type statistics record to the host's StatisticsUploader singleton, built
     /// from the current activity. It is a no-op without a host.
     /// </summary>
-    public static void Upload101(string operationCode, string statisticsObject, string entrance, string tabId, bool success)
+    public static void Upload101(string operationCode, string statisticsObject, string entrance, string tabId, bool success = true)
     {
         if(!HasAndroidHost())
         {
@@ -133,7 +133,7 @@ public class AppUtils
     /// <summary>
     /// Entrance-only shortcut: tab 0 and success true.
     /// </summary>
-    public static void Upload101WithEntrance(string operationCode, string statisticsObject, string entrance)
+    public static void Upload101WithEntrance(string operationCode, string statisticsObject = "", string entrance = "")
     {
         Upload101(operationCode, statisticsObject, entrance, 0, true);
     }
@@ -141,7 +141,7 @@ public class AppUtils
     /// <summary>
     /// Tab-only shortcut: empty entrance and success true.
     /// </summary>
-    public static void Upload101WithTab(string operationCode, string statisticsObject, int tabId)
+    public static void Upload101WithTab(string operationCode, string statisticsObject, int tabId = 0)
     {
         Upload101(operationCode, statisticsObject, string.Empty, tabId, true);
     }
@@ -186,7 +186,7 @@ public class AppUtils
     /// The Java sendMessage overload is chosen by argument count and types, so the extra string and
     /// the delay must keep their positions and types.
     /// </summary>
-    public static void SendHostMessage(int what, int arg1, int arg2)
+    public static void SendHostMessage(int what, int arg1 = 0, int arg2 = 0)
     {
         if(!HasAndroidHost())
         {

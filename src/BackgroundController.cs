@@ -17,5 +17,6 @@ public class BackgroundController : MonoBehaviour, IPointerClickHandler
     /// <param name="eventData">指针事件数据</param>
     public void OnPointerClick(PointerEventData eventData)
     {
+        bottomMenuBar.ChangeHide();
     }
 }

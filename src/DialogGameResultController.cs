@@ -163,12 +163,12 @@ public class DialogGameResultController : DialogController
         // Minutes are not capped at 59, e.g. 3725 seconds shows "62:05".
         _textTime.text = string.Format("{0:D2}:{1:D2}", timeSecs / 60, timeSecs % 60);
         // Any method other than Standard is shown as money, e.g. 52 becomes "$52".
-        _textScore.text = scoringMethod == ScoringMethod.Standard
+        _textScore.text = scoringMethod == ScoringMethod.STANDARD
             ? string.Format("{0}", score)
             : string.Format("${0}", score);
         // A new best is shown from this game's score, since the stored best may not yet hold it.
         int bestScore = isNewBestScore ? score : Prefs.Instance.GetInt(Prefs.GetBestScoreKey(scoringMethod));
-        _textBestScore.text = scoringMethod == ScoringMethod.Standard
+        _textBestScore.text = scoringMethod == ScoringMethod.STANDARD
             ? string.Format("{0}", bestScore)
             : string.Format("${0}", bestScore);
         newRecord.SetActive(isNewBestScore);

@@ -55,7 +55,7 @@ public class DialogInputRedeemCode : DialogController
 
     private void GrantReward(RedeemType type, int value)
     {
-        if (type == RedeemType.Coin)
+        if (type == RedeemType.coins)
         {
             ResourceController.GetInstance().GainCoins(value, 3);
         }

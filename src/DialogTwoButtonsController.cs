@@ -104,7 +104,7 @@ public class DialogTwoButtonsController : DialogController
         base.Dismiss();
     }
 
-    public static DialogController Show(string msg, string strLeft, DialogTwoButtonsController.ButtonColor colorL, string strRight, DialogTwoButtonsController.ButtonColor colorR, System.Action<DialogController> callbackLeft, System.Action<DialogController> callbackRight)
+    public static DialogController Show(string msg, string strLeft, DialogTwoButtonsController.ButtonColor colorL, string strRight, DialogTwoButtonsController.ButtonColor colorR, System.Action<DialogController> callbackLeft, System.Action<DialogController> callbackRight = null)
     {
         GameObject gameObject = DialogManager.Instance.LoadDialog("DialogTwoButtons");
         // The cast assumes the "DialogTwoButtons" prefab carries this controller.

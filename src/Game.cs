@@ -823,7 +823,7 @@ public class Game : MonoBehaviour
 					GameObject prefab = DialogManager.Instance.LoadDialog("DialogUseMagic");
 					DialogUseMagicController dialog = DialogManager.Instance.ShowDialog(prefab) as DialogUseMagicController;
 					dialog.game = this;
-					dialog.type = (magicStickCount > 0) ? DialogUseMagicController.Type.MagicStick : DialogUseMagicController.Type.WatchVideoToGetMagicStick;
+					dialog.type = (magicStickCount > 0) ? DialogUseMagicController.Type.UserClickUsable : DialogUseMagicController.Type.UserClickVideoUsable;
 					dialog.stickCount = magicStickCount;
 					AppUtils.Upload101WithTab("solitaire_magic_click", "", StatCode.GetTab(mode, scoringMethod, mLastInitGameData.drawCount));
 				}
@@ -1752,7 +1752,7 @@ public class Game : MonoBehaviour
 					int scoreDelta = 0;
 					if (toPosition.containerType == ContainerType.FOUNDATION)
 					{
-						if (fromPosition.containerType == ContainerType.DRAW_PILE)
+						if (fromPosition.containerType == ContainerType.DECK)
 						{
 							// Standard deltas are ten times the base values: draw pile to
 							// foundation +150, tableau to foundation +100, draw pile to tableau
@@ -1767,7 +1767,7 @@ public class Game : MonoBehaviour
 					}
 					else if (toPosition.containerType == ContainerType.TABLEAU)
 					{
-						if (fromPosition.containerType == ContainerType.DRAW_PILE)
+						if (fromPosition.containerType == ContainerType.DECK)
 						{
 							scoreDelta = 5 * 10;
 						}
@@ -1818,7 +1818,7 @@ public class Game : MonoBehaviour
 			case ScoringMethod.STANDARD:
 				{
 					int scoreDelta = 0;
-					if (fromPosition.containerType == ContainerType.DRAW_PILE)
+					if (fromPosition.containerType == ContainerType.DECK)
 					{
 						// Magic-stick moves use the unscaled values (15 and 10), not the ×10 ones
 						// that normal moves use, so a stick move scores a tenth of a hand move.

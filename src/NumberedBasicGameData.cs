@@ -32,8 +32,8 @@ public class NumberedBasicGameData : BasicGameData
 		// Reseeds the shared UnityEngine.Random state, which also changes the sequence for any
 		// later caller.
 		UnityEngine.Random.InitState(gameNumber);
-		List<CardModel>[] tableauCards = cards[(int)ContainerType.Tableau];
-		List<CardModel>[] stackCards = cards[(int)ContainerType.Stack];
+		List<CardModel>[] tableauCards = cards[(int)ContainerType.TABLEAU];
+		List<CardModel>[] stackCards = cards[(int)ContainerType.DECK];
 		for (int iCol = 0; iCol < 7; iCol++) {
 			for (int iRow = 0; iRow < (iCol + 1); iRow++) {
 				int chosen = UnityEngine.Random.Range(0, restCardCount);
@@ -63,7 +63,7 @@ public class NumberedBasicGameData : BasicGameData
 	/// </summary>
 	public void PutCardsInFoundations()
 	{
-		var foundations = cards[(int)ContainerType.Foundation];
+		var foundations = cards[(int)ContainerType.FOUNDATION];
 		for (int iCol = 0; iCol < 4; iCol++) {
 			for (int face = 0; face < 13; ++face)
 				foundations[iCol].Add(new CardModel(iCol + face * 4, iCol + face * 4, true));

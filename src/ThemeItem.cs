@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using ScrollPicker;
+using static ScrollPicker;
 using System;
 
 /// <summary> 主题item </summary>

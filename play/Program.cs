@@ -1,0 +1,203 @@
+// Stands in for Unity's player on the phone: registers the scenes, loads Splash, runs frames of
+// 1/60 s and delivers the input read from standard input, one command a line:
+//   wait <seconds> | click <object> | tap <card> | drag <card> <target> | type <object> <text>
+//   key escape | show
+// Exceptions thrown by the game's scripts are printed and the game goes on.
+using System;
+using System.Diagnostics;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program
+{
+    // Frames run after an input so that its animations settle.
+    private const int SettleFrames = 30;
+
+    public static int Main(string[] args)
+    {
+        Console.InputEncoding = new UTF8Encoding(false);
+        Console.OutputEncoding = new UTF8Encoding(false);
+        Scenes.RegisterAll();
+        SceneManager.LoadScene("Splash");
+        PrintExceptions();
+        string line;
+        while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0)
+            {
+                continue;
+            }
+            try
+            {
+                Execute(line);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("exception: " + Describe(e));
+            }
+            PrintExceptions();
+        }
+        Application.Quit();
+        return 0;
+    }
+
+    private static void Execute(string line)
+    {
+        string[] parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        string command = parts[0];
+        string rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+        switch (command)
+        {
+            case "wait":
+                float seconds;
+                if (!float.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+                {
+                    Console.WriteLine("error: wait needs seconds");
+                    return;
+                }
+                RunFrames(Mathf.RoundToInt(seconds * 60));
+                return;
+            case "click":
+                GameObject target = FindObject(rest);
+                if (target != null)
+                {
+                    PointerInput.Click(target);
+                    RunFrames(SettleFrames);
+                }
+                return;
+            case "tap":
+                CardController card = FindCard(rest, true);
+                if (card != null)
+                {
+                    PointerInput.Tap(card.gameObject);
+                    RunFrames(SettleFrames);
+                }
+                return;
+            case "drag":
+                Drag(rest);
+                return;
+            case "type":
+                string[] typed = rest.Split(' ', 2);
+                GameObject fieldObject = FindObject(typed[0]);
+                if (fieldObject == null)
+                {
+                    return;
+                }
+                InputField field = fieldObject.GetComponentInChildren<InputField>();
+                if (field == null)
+                {
+                    Console.WriteLine("error: no input field in " + typed[0]);
+                    return;
+                }
+                field.text = typed.Length > 1 ? typed[1] : string.Empty;
+                RunFrames(SettleFrames);
+                return;
+            case "key":
+                if (rest != "escape")
+                {
+                    Console.WriteLine("error: unknown key " + rest);
+                    return;
+                }
+                Input.PressKey(KeyCode.Escape);
+                RunFrames(SettleFrames);
+                return;
+            case "show":
+                Console.WriteLine(Show.Describe());
+                return;
+            default:
+                Console.WriteLine("error: unknown command " + command);
+                return;
+        }
+    }
+
+    // The card is dropped on a card's or an object's position (a column base, e.g. Tableau/cardbase3).
+    private static void Drag(string rest)
+    {
+        string[] names = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (names.Length != 2)
+        {
+            Console.WriteLine("error: drag needs a card and a target");
+            return;
+        }
+        CardController card = FindCard(names[0], true);
+        if (card == null)
+        {
+            return;
+        }
+        CardController onCard = FindCard(names[1], false);
+        GameObject target = onCard != null ? onCard.gameObject : FindObject(names[1]);
+        if (target == null)
+        {
+            return;
+        }
+        PointerInput.Drag(card.gameObject, target.transform.position, 10);
+        RunFrames(SettleFrames);
+    }
+
+    private static void RunFrames(int count)
+    {
+        for (int i = 0; i < count && !EngineLoop.QuitRequested; i++)
+        {
+            EngineLoop.RunFrame();
+            PrintExceptions();
+        }
+    }
+
+    private static GameObject FindObject(string name)
+    {
+        GameObject go = name.Length > 0 ? GameObject.Find(name) : null;
+        if (go == null)
+        {
+            Console.WriteLine("error: no active object " + name);
+        }
+        return go;
+    }
+
+    /// <summary>
+    /// The card on the table whose model prints as the name, with or without the face sign
+    /// ("10♥", "+10♥", "-K♠").
+    /// </summary>
+    private static CardController FindCard(string name, bool report)
+    {
+        string wanted = name.TrimStart('+', '-');
+        foreach (CardController card in UnityEngine.Object.FindObjectsOfType<CardController>())
+        {
+            if (card.data != null && card.data.ToString().Substring(1) == wanted)
+            {
+                return card;
+            }
+        }
+        if (report)
+        {
+            Console.WriteLine("error: no card " + name);
+        }
+        return null;
+    }
+
+    private static void PrintExceptions()
+    {
+        foreach (Exception e in EngineLoop.Exceptions.ToArray())
+        {
+            Console.WriteLine("exception: " + Describe(e));
+        }
+        EngineLoop.Exceptions.Clear();
+    }
+
+    private static string Describe(Exception e)
+    {
+        StackFrame[] frames = new StackTrace(e).GetFrames();
+        foreach (StackFrame frame in frames)
+        {
+            System.Reflection.MethodBase method = frame.GetMethod();
+            if (method != null && method.DeclaringType != null)
+            {
+                return e.GetType().Name + ": " + e.Message + " (at " + method.DeclaringType.Name + "." + method.Name + ")";
+            }
+        }
+        return e.GetType().Name + ": " + e.Message;
+    }
+}

@@ -1,0 +1,59 @@
+// Stands in for looking at the phone's screen: the `show` printout of the open dialogs with their
+// visible texts, the status bar's time, score and moves, and the table as GameView prints it.
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Show
+{
+    public static string Describe()
+    {
+        StringBuilder sb = new StringBuilder();
+        DialogManager manager = Object.FindObjectOfType<DialogManager>();
+        List<DialogController> dialogs = manager != null ? manager.dialogs : new List<DialogController>();
+        if (dialogs.Count == 0)
+        {
+            sb.AppendLine("dialogs: none");
+        }
+        foreach (DialogController dialog in dialogs)
+        {
+            sb.AppendLine("dialog " + dialog.name.Replace("(Clone)", string.Empty) + ": " + string.Join(" | ", VisibleTexts(dialog.gameObject)));
+        }
+        Game game = Game.GetInstance();
+        if (game == null)
+        {
+            sb.Append("no game");
+            return sb.ToString();
+        }
+        sb.AppendLine(string.Join("  ", TextOf(game, "timeText"), TextOf(game, "scoreText"), TextOf(game, "moveCountText")));
+        try
+        {
+            sb.Append(game.gameView.ToString().TrimEnd('\n'));
+        }
+        catch (System.NullReferenceException)
+        {
+            sb.Append("table: empty");
+        }
+        return sb.ToString();
+    }
+
+    public static List<string> VisibleTexts(GameObject root)
+    {
+        List<string> texts = new List<string>();
+        foreach (Text text in root.GetComponentsInChildren<Text>())
+        {
+            if (text.enabled && !string.IsNullOrEmpty(text.text))
+            {
+                texts.Add(text.text.Replace("\n", "\\n"));
+            }
+        }
+        return texts;
+    }
+
+    public static string TextOf(Game game, string field)
+    {
+        Text text = Scenes.Get<Text>(game, field);
+        return text != null ? text.text : string.Empty;
+    }
+}

@@ -1,0 +1,8 @@
+// Stands in for Unity's UnityEngine.Events.UnityAction delegates: the run-time listeners of a
+// UnityEvent.
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+}

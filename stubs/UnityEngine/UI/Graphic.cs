@@ -1,0 +1,40 @@
+// Stands in for Unity's UnityEngine.UI.Graphic and MaskableGraphic: the base of the drawn UI
+// elements (Text, Image, RawImage). Nothing is drawn; the colour and settings are kept.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] private Color m_Color = Color.white;
+
+        [SerializeField] private bool m_RaycastTarget = true;
+
+        public virtual Color color
+        {
+            get { return m_Color; }
+            set { m_Color = value; }
+        }
+
+        public virtual bool raycastTarget
+        {
+            get { return m_RaycastTarget; }
+            set { m_RaycastTarget = value; }
+        }
+
+        public RectTransform rectTransform
+        {
+            get { return GetComponent<RectTransform>(); }
+        }
+
+        public Canvas canvas
+        {
+            get { return GetComponentInParent<Canvas>(); }
+        }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+    }
+}

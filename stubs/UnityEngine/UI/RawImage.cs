@@ -1,0 +1,14 @@
+// Stands in for Unity's UnityEngine.UI.RawImage: keeps the texture it shows.
+namespace UnityEngine.UI
+{
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] private Texture m_Texture;
+
+        public Texture texture
+        {
+            get { return m_Texture; }
+            set { m_Texture = value; }
+        }
+    }
+}
