@@ -187,15 +187,15 @@ public static class Program
         EngineLoop.Exceptions.Clear();
     }
 
+    // The exception and the first method of the game (not of the engine stand-in) it passed through.
     private static string Describe(Exception e)
     {
-        StackFrame[] frames = new StackTrace(e).GetFrames();
-        foreach (StackFrame frame in frames)
+        foreach (StackFrame frame in new StackTrace(e).GetFrames())
         {
-            System.Reflection.MethodBase method = frame.GetMethod();
-            if (method != null && method.DeclaringType != null)
+            Type type = frame.GetMethod() != null ? frame.GetMethod().DeclaringType : null;
+            if (type != null && !(type.Namespace ?? string.Empty).StartsWith("UnityEngine") && !(type.Namespace ?? string.Empty).StartsWith("System"))
             {
-                return e.GetType().Name + ": " + e.Message + " (at " + method.DeclaringType.Name + "." + method.Name + ")";
+                return e.GetType().Name + ": " + e.Message + " (at " + type.Name + "." + frame.GetMethod().Name + ")";
             }
         }
         return e.GetType().Name + ": " + e.Message;

@@ -18,7 +18,8 @@ public static class Show
         }
         foreach (DialogController dialog in dialogs)
         {
-            sb.AppendLine("dialog " + dialog.name.Replace("(Clone)", string.Empty) + ": " + string.Join(" | ", VisibleTexts(dialog.gameObject)));
+            List<string> texts = VisibleTexts(dialog.gameObject);
+            sb.AppendLine("dialog " + dialog.name.Replace("(Clone)", string.Empty) + (texts.Count > 0 ? ": " + string.Join(" | ", texts) : string.Empty));
         }
         Game game = Game.GetInstance();
         if (game == null)
