@@ -6,23 +6,6 @@ using Xunit;
 
 public class LaunchTests
 {
-    // Launches from the Splash scene as the start does and runs 4 s of frames, time for the host
-    // to answer LaunchFinish and for the deal to end.
-    private static GameView Launch(int coinsWaitingAtHost)
-    {
-        TestWorld.Fresh();
-        TestWorld.ClearSingleton(typeof(ResourceController), "sInstance");
-        TestWorld.ClearSingleton(typeof(CardHistorySaver), "mInstance");
-        TestWorld.ClearSingleton(typeof(GameTheme), "sInstance");
-        TestWorld.ClearSingleton(typeof(OwnedItems), "sInstance");
-        AndroidHost.GameApplication.rewardCoinsOnEnter = coinsWaitingAtHost;
-        Scenes.RegisterAll();
-        SceneManager.LoadScene("Splash");
-        TestWorld.RunFrames(240);
-        Assert.Empty(EngineLoop.Exceptions);
-        return Game.GetInstance().gameView;
-    }
-
     private static List<DialogController> Dialogs()
     {
         return Object.FindObjectOfType<DialogManager>().dialogs;
@@ -31,7 +14,7 @@ public class LaunchTests
     [Fact]
     public void FirstLaunchDealsTheTableAndOffersTheDailyReward()
     {
-        GameView view = Launch(0);
+        GameView view = TestWorld.Launch().gameView;
 
         List<CardModel>[] tableau = view[ContainerType.TABLEAU];
         for (int col = 0; col < 7; col++)
@@ -53,7 +36,7 @@ public class LaunchTests
     [Fact]
     public void CoinsWaitingAtTheHostAreShownOnLaunch()
     {
-        Launch(500);
+        TestWorld.Launch(500);
 
         Assert.Contains(Dialogs(), d => d is DialogGotCoinsController);
         Assert.Equal(0, AndroidHost.GameApplication.rewardCoinsOnEnter);

@@ -33,7 +33,6 @@ public class RulesTests
     public void OwnedItemsAreKeptInPrefsAndHeardByItsListeners()
     {
         TestWorld.Fresh();
-        TestWorld.ClearSingleton(typeof(OwnedItems), "sInstance");
         int heard = 0;
         Prefs.Instance.AddOnValueChangeListener(Prefs.OWNED_ITEMS, key => heard++);
 

@@ -18,8 +18,45 @@ public static class TestWorld
         Environment.SetEnvironmentVariable("SOLITAIRE_DATA_DIR", Path.Combine(dir, "files"));
         Environment.SetEnvironmentVariable("SOLITAIRE_CACHE_DIR", Path.Combine(dir, "cache"));
         EngineLoop.Reset();
-        ClearSingleton(typeof(Prefs), "sInstance");
+        ClearSingletons();
         return dir;
+    }
+
+    /// <summary>
+    /// Clears every singleton of the game and the host (a static field holding its own class), so
+    /// nothing cached by an earlier test leaks into the next.
+    /// </summary>
+    private static void ClearSingletons()
+    {
+        foreach (Type type in typeof(Game).Assembly.GetTypes())
+        {
+            if (type.IsGenericTypeDefinition || (type.Namespace != null && type.Namespace.StartsWith("UnityEngine")))
+            {
+                continue;
+            }
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+            {
+                if (field.FieldType == type && !field.IsInitOnly && !field.IsLiteral)
+                {
+                    field.SetValue(null, null);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Launches from the Splash scene as the start does and runs 4 s of frames, time for the host
+    /// to answer LaunchFinish and for the deal to end.
+    /// </summary>
+    public static Game Launch(int coinsWaitingAtHost = 0)
+    {
+        Fresh();
+        AndroidHost.GameApplication.rewardCoinsOnEnter = coinsWaitingAtHost;
+        Scenes.RegisterAll();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Splash");
+        RunFrames(240);
+        Assert.Empty(EngineLoop.Exceptions);
+        return Game.GetInstance();
     }
 
     public static void ClearSingleton(Type type, string field)
