@@ -15,6 +15,7 @@ public static class Program
 {
     // Frames run after an input so that its animations settle.
     private const int SettleFrames = 30;
+    private const int LaunchFrames = 180;
 
     public static int Main(string[] args)
     {
@@ -22,7 +23,8 @@ public static class Program
         Console.OutputEncoding = new UTF8Encoding(false);
         Scenes.RegisterAll();
         SceneManager.LoadScene("Splash");
-        PrintExceptions();
+        // The launch runs for 3 s before the first command is read, so the first game is dealt.
+        RunFrames(LaunchFrames);
         string line;
         while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
         {
