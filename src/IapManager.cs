@@ -123,7 +123,7 @@ public class IapManager : MonoBehaviour {
             if(skuId < 0) {
                 // callback
                 string skuVal = msg.extra;
-                if(mPurchaseDelg.ContainsKey(skuVal)) {
+                if(isPurchased && mPurchaseDelg.ContainsKey(skuVal)) {
                     mPurchaseDelg[skuVal](skuVal);
                 }
 

@@ -173,17 +173,13 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// A purchase by sku index answers its result; one by sku name (index -1) answers only when
-        /// paid, as the game grants the reward on any answer for a name.
+        /// A purchase by sku index or by sku name (index -1) answers its result.
         /// </summary>
         private void Purchase(int skuIndex, string skuName)
         {
             bool paid = billingAnswersPaid;
             Host.Print("purchase " + (skuIndex < 0 ? skuName : skuIndex.ToString()) + (paid ? " paid" : " unpaid"));
-            if (skuIndex >= 0 || paid)
-            {
-                Host.SendToUnity(IAP_OBJECT, "HandleMessage", Host.MessageJson(MSG_BILLING_RESULT, skuIndex, paid ? 1 : 0, skuName));
-            }
+            Host.SendToUnity(IAP_OBJECT, "HandleMessage", Host.MessageJson(MSG_BILLING_RESULT, skuIndex, paid ? 1 : 0, skuName));
         }
 
         public SharedPreferences getSharedPreferences(string name, int mode)
