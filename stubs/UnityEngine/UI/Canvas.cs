@@ -26,15 +26,21 @@ namespace UnityEngine
 
         [SerializeField] private int m_SortingOrder;
 
+        // A nested canvas uses the render mode and camera of the canvas above it.
+        private Canvas parentCanvas
+        {
+            get { return transform.parent != null ? transform.parent.GetComponentInParent<Canvas>() : null; }
+        }
+
         public RenderMode renderMode
         {
-            get { return m_RenderMode; }
+            get { return parentCanvas != null ? parentCanvas.renderMode : m_RenderMode; }
             set { m_RenderMode = value; }
         }
 
         public Camera worldCamera
         {
-            get { return m_Camera; }
+            get { return parentCanvas != null ? parentCanvas.worldCamera : m_Camera; }
             set { m_Camera = value; }
         }
 
