@@ -13,7 +13,7 @@ using Xunit;
 /// </summary>
 public class MenuTests : IDisposable
 {
-    private const string StoreUrl = "host: open url market://details?id=com.jalmedex.card.solitairefree";
+    private const string StoreUrl = "host: open url market://details?id=com.example.solitaire";
     private readonly StringWriter mHost = new StringWriter();
     private readonly TextWriter mConsole = Console.Out;
     private string mSettings;
