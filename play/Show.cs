@@ -1,5 +1,6 @@
 // Stands in for looking at the phone's screen: the `show` printout of the open dialogs with their
-// visible texts, the status bar's time, score and moves, and the table as GameView prints it.
+// visible texts, the status bar's time, score and moves, the stock base's state, the buttons shown
+// over the table, and the table as GameView prints it.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -28,6 +29,20 @@ public static class Show
             return sb.ToString();
         }
         sb.AppendLine(string.Join("  ", TextOf(game, "timeText"), TextOf(game, "scoreText"), TextOf(game, "moveCountText")));
+        // The stock base's state, the buttons shown over the table and a running hint.
+        List<string> table = new List<string> { "stock " + game.gameView.deckController.state };
+        foreach (string name in new[] { "ButtonAutoCollect", "ButtonSkipCelebrate", "GiftBox", "WingBox" })
+        {
+            if (GameObject.Find(name) != null)
+            {
+                table.Add(name);
+            }
+        }
+        if (game.gameView.isRunningHintAnimate)
+        {
+            table.Add("hint");
+        }
+        sb.AppendLine(string.Join("  ", table));
         try
         {
             sb.Append(game.gameView.ToString().TrimEnd('\n'));

@@ -601,8 +601,10 @@ public class Game : MonoBehaviour
 		// 准备抽牌状态
 		// 1. 新游戏
 		// 2. 上一局游戏毁坏或主动毁坏
-		if (CheckOver() || Prefs.Instance.GetBool("game_is_end"))
+		// After a win the saved table is not loaded back; the new deal clears the flag.
+		if (Prefs.Instance.GetBool("game_is_end") || CheckOver())
 		{
+			Prefs.Instance.SetBool("game_is_end", false);
 			ResetMoveCount();
 			ResetTimer();
 			ResetScore(scoreBonus);
