@@ -1,6 +1,6 @@
 // Stands in for looking at the phone's screen: the `show` printout of the open dialogs with their
-// visible texts, the status bar's time, score and moves, the stock base's state, the buttons shown
-// over the table, and the table as GameView prints it.
+// visible texts, the status bar's time, score and moves, the stock base's state, where the stock and
+// foundations lie, the buttons shown over the table, and the table as GameView prints it.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -29,8 +29,14 @@ public static class Show
             return sb.ToString();
         }
         sb.AppendLine(string.Join("  ", TextOf(game, "timeText"), TextOf(game, "scoreText"), TextOf(game, "moveCountText")));
-        // The stock base's state, the buttons shown over the table and a running hint.
-        List<string> table = new List<string> { "stock " + game.gameView.deckController.state };
+        // The stock base's state and place, the foundations' place (hand mode), the buttons shown
+        // over the table and a running hint.
+        GameView view = game.gameView;
+        List<string> table = new List<string>
+        {
+            "stock " + view.deckController.state + " at x " + view.deckController.cardbase0.transform.position.x.ToString("0.##"),
+            "foundations at x " + view.foundationController.transform.Find("cardbase0").position.x.ToString("0.##")
+        };
         foreach (string name in new[] { "ButtonAutoCollect", "ButtonSkipCelebrate", "GiftBox", "WingBox" })
         {
             if (GameObject.Find(name) != null)
@@ -38,7 +44,7 @@ public static class Show
                 table.Add(name);
             }
         }
-        if (game.gameView.isRunningHintAnimate)
+        if (view.isRunningHintAnimate)
         {
             table.Add("hint");
         }
