@@ -105,7 +105,7 @@ public class MenuTests : IDisposable
     private static void Answer(string startOfMessage, string button)
     {
         DialogTwoButtonsController prompt = Top<DialogTwoButtonsController>();
-        Assert.StartsWith(startOfMessage, TextOf(prompt, "TextMessage"));
+        Assert.StartsWith(startOfMessage, TextOf(prompt, "Message"));
         Click(prompt, button);
     }
 
