@@ -5,9 +5,12 @@
 // When a played clip's length has passed (time scaled by speed), each of its events is sent
 // to the GameObject with SendMessage, once per play, and then the state moves on to "next"
 // if the clip names one (the state machine's exit transition). The first clip is the default
-// state until something is played.
+// state until something is played. A clip's curves hold properties of components on the same
+// object while its state plays: "curves":[{"type":"Button","property":"interactable","value":0}]
+// (a bool takes value != 0).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text;
 
 namespace UnityEngine
@@ -21,6 +24,15 @@ namespace UnityEngine
             public float length;
             public string[] events;
             public string next;
+            public Curve[] curves;
+        }
+
+        [Serializable]
+        public class Curve
+        {
+            public string type;
+            public string property;
+            public float value;
         }
 
         [SerializeField]
@@ -76,6 +88,20 @@ namespace UnityEngine
             m_StateTime = normalizedTime * (clip != null ? clip.length : 0f);
             m_EventsSent = false;
             m_PlayCount++;
+            if (clip != null && clip.curves != null)
+            {
+                foreach (Curve curve in clip.curves)
+                {
+                    foreach (Component c in GetComponents<Component>())
+                    {
+                        PropertyInfo p = c.GetType().Name == curve.type ? c.GetType().GetProperty(curve.property) : null;
+                        if (p != null)
+                        {
+                            p.SetValue(c, p.PropertyType == typeof(bool) ? curve.value != 0 : Convert.ChangeType(curve.value, p.PropertyType));
+                        }
+                    }
+                }
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
