@@ -2,10 +2,14 @@
 // 1/60 s and delivers the input read from standard input, one command a line:
 //   wait <seconds> | click <object> | tap <card> | drag <card> <target> | type <object> <text>
 //   key escape | show
-// Exceptions thrown by the game's scripts are printed and the game goes on.
+// Exceptions thrown by the game's scripts are printed and the game goes on. Frames keep to real
+// time, so that the servers' answers arrive while they run. Unless env SOLITAIRE_STORE_DOMAIN names
+// the game's servers, their stand-in runs in this process and the store domain and remote-config
+// URL point at it.
 using System;
 using System.Diagnostics;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -20,6 +24,12 @@ public static class Program
     {
         Console.InputEncoding = new UTF8Encoding(false);
         Console.OutputEncoding = new UTF8Encoding(false);
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SOLITAIRE_STORE_DOMAIN")))
+        {
+            string server = GameServer.StoreServer.Start(0);
+            Environment.SetEnvironmentVariable("SOLITAIRE_STORE_DOMAIN", server);
+            Environment.SetEnvironmentVariable("SOLITAIRE_CONFIG_URL", server + "/");
+        }
         Scenes.RegisterAll();
         SceneManager.LoadScene("Splash");
         PrintExceptions();
@@ -140,10 +150,12 @@ public static class Program
 
     private static void RunFrames(int count)
     {
+        Stopwatch clock = Stopwatch.StartNew();
         for (int i = 0; i < count && !EngineLoop.QuitRequested; i++)
         {
             EngineLoop.RunFrame();
             PrintExceptions();
+            Thread.Sleep(Math.Max(0, (int)((i + 1) * 1000L / 60 - clock.ElapsedMilliseconds)));
         }
     }
 

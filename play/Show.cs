@@ -1,5 +1,6 @@
 // Stands in for looking at the phone's screen: the `show` printout of the open dialogs with their
-// visible texts, the status bar's time, score and moves, and the table as GameView prints it.
+// visible texts, the status bar's time, score and moves, the applied theme ids, and the table as
+// GameView prints it.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -28,6 +29,8 @@ public static class Show
             return sb.ToString();
         }
         sb.AppendLine(string.Join("  ", TextOf(game, "timeText"), TextOf(game, "scoreText"), TextOf(game, "moveCountText")));
+        sb.AppendLine("theme " + GameTheme.instance.GetAppliedID(ThemeConfigType.MainTheme) + ", backdrop " + GameTheme.instance.GetAppliedID(ThemeConfigType.Backdrop)
+            + ", card face " + GameTheme.instance.GetAppliedID(ThemeConfigType.CardFace) + ", card back " + GameTheme.instance.GetAppliedID(ThemeConfigType.CardBack));
         try
         {
             sb.Append(game.gameView.ToString().TrimEnd('\n'));

@@ -6,7 +6,8 @@ using UnityEngine;
 
 public class ResApiService{
     
-    const string REQUETS_DOMAIN = "https://store.example";
+    // The store's scheme and host; env SOLITAIRE_STORE_DOMAIN points it at another server.
+    static string REQUETS_DOMAIN { get { return Environment.GetEnvironmentVariable("SOLITAIRE_STORE_DOMAIN") ?? "https://store.example"; } }
     const string RESULT_KEY_DATA = "data";
     const string RESULT_KEY_CODE = "errorCode";
     const string RESULT_KEY_MSG = "errorMsg";

@@ -38,15 +38,7 @@ namespace AndroidHost
         /// </summary>
         public static string remoteConfigUrl
         {
-            get { return FromEnv("SOLITAIRE_CONFIG_URL", GetString("remoteConfigUrl", "http://127.0.0.1:9001/remote_configs/")); }
-        }
-
-        /// <summary>
-        /// Scheme and host of the theme store API. Env SOLITAIRE_STORE_DOMAIN overrides the setting.
-        /// </summary>
-        public static string storeDomain
-        {
-            get { return FromEnv("SOLITAIRE_STORE_DOMAIN", GetString("storeDomain", "http://127.0.0.1:9001")); }
+            get { return FromEnv("SOLITAIRE_CONFIG_URL", GetString("remoteConfigUrl", "http://localhost:9001/")); }
         }
 
         private static string FromEnv(string name, string fallback)
