@@ -1,6 +1,7 @@
 // Stands in for looking at the phone's screen: the `show` printout of the open dialogs with their
 // visible texts, the status bar's time, score and moves, the stock base's state, where the stock and
-// foundations lie, the buttons shown over the table, and the table as GameView prints it.
+// foundations lie, the buttons shown over the table, the applied theme ids, and the table as
+// GameView prints it.
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -49,6 +50,8 @@ public static class Show
             table.Add("hint");
         }
         sb.AppendLine(string.Join("  ", table));
+        sb.AppendLine("theme " + GameTheme.instance.GetAppliedID(ThemeConfigType.MainTheme) + ", backdrop " + GameTheme.instance.GetAppliedID(ThemeConfigType.Backdrop)
+            + ", card face " + GameTheme.instance.GetAppliedID(ThemeConfigType.CardFace) + ", card back " + GameTheme.instance.GetAppliedID(ThemeConfigType.CardBack));
         try
         {
             sb.Append(game.gameView.ToString().TrimEnd('\n'));
