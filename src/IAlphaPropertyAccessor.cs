@@ -10,73 +10,46 @@ public interface IAlphaPropertyAccessor
 }
 
 /// <summary>
-/// The alpha of a Text's color.
+/// The alpha of a UI Graphic's color (Text, Image, RawImage).
 /// </summary>
-public class UITextAlphaAccessor : IAlphaPropertyAccessor
+public class UIGraphicAlphaAccessor : IAlphaPropertyAccessor
 {
-    private Text mText;
+    private Graphic mGraphic;
 
-    public UITextAlphaAccessor(Text text)
+    public UIGraphicAlphaAccessor(Graphic graphic)
     {
-        mText = text;
+        mGraphic = graphic;
     }
 
     public float alpha
     {
-        get { return mText.color.a; }
+        get { return mGraphic.color.a; }
         set
         {
-            Color color = mText.color;
+            Color color = mGraphic.color;
             color.a = value;
-            mText.color = color;
+            mGraphic.color = color;
         }
     }
 }
 
-/// <summary>
-/// The alpha of an Image's color.
-/// </summary>
-public class UIImageAlphaAccessor : IAlphaPropertyAccessor
+public class UITextAlphaAccessor : UIGraphicAlphaAccessor
 {
-    private Image mImage;
-
-    public UIImageAlphaAccessor(Image image)
+    public UITextAlphaAccessor(Text text) : base(text)
     {
-        mImage = image;
-    }
-
-    public float alpha
-    {
-        get { return mImage.color.a; }
-        set
-        {
-            Color color = mImage.color;
-            color.a = value;
-            mImage.color = color;
-        }
     }
 }
 
-/// <summary>
-/// The alpha of a RawImage's color.
-/// </summary>
-public class UIRawImageAlphaAccessor : IAlphaPropertyAccessor
+public class UIImageAlphaAccessor : UIGraphicAlphaAccessor
 {
-    private RawImage mRawImage;
-
-    public UIRawImageAlphaAccessor(RawImage rawImage)
+    public UIImageAlphaAccessor(Image image) : base(image)
     {
-        mRawImage = rawImage;
     }
+}
 
-    public float alpha
+public class UIRawImageAlphaAccessor : UIGraphicAlphaAccessor
+{
+    public UIRawImageAlphaAccessor(RawImage rawImage) : base(rawImage)
     {
-        get { return mRawImage.color.a; }
-        set
-        {
-            Color color = mRawImage.color;
-            color.a = value;
-            mRawImage.color = color;
-        }
     }
 }
