@@ -93,7 +93,7 @@ public class RemoteConfigHelper : MonoBehaviour
     /// <returns>协程枚举器</returns>
     private IEnumerator GetConfigOnlineDebug(string name)
     {
-        WWW www = new WWW("http://localhost:9001/" + name + ".json");
+        WWW www = new WWW((Environment.GetEnvironmentVariable("SOLITAIRE_CONFIG_URL") ?? "http://localhost:9001/") + name + ".json");
         yield return www;
         if (string.IsNullOrEmpty(www.error))
         {

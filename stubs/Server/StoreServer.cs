@@ -2,7 +2,8 @@
 // config files): an HttpListener on 127.0.0.1. GET /launcherzthemestore/rest/store/module/{id}
 // answers a store module computed from data/catalogue.json, after checking the request's
 // X-Signature (MD5 of "GET\n{path}\n{query}\n", lower-case hex); its download and thumbnail URLs
-// point back at this server. Any other GET serves the file at that path under data/.
+// point back at this server. Any other GET serves the file at that path under data/; in a .json
+// file (a remote config) "{server}" stands for this server's address.
 using System;
 using System.IO;
 using System.Net;
@@ -77,7 +78,11 @@ namespace GameServer
                 else
                 {
                     string file = Path.Combine(dataPath, Uri.UnescapeDataString(path).TrimStart('/'));
-                    if (File.Exists(file))
+                    if (File.Exists(file) && file.EndsWith(".json"))
+                    {
+                        Answer(response, 200, Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{server}", context.Request.Url.GetLeftPart(UriPartial.Authority))));
+                    }
+                    else if (File.Exists(file))
                     {
                         Answer(response, 200, File.ReadAllBytes(file));
                     }

@@ -2,7 +2,8 @@
 // asset names (e.g. "Assets/Theme/1000000/CardFace/card_1d.png"). LoadAsset finds an entry by
 // its full name or its file name, with or without the extension, ignoring case, and makes:
 // Texture2D / Sprite from .png or .jpg bytes (size from the header; sprites pivot in the
-// centre, 100 pixels per unit), TextAsset from any entry, Font named after any entry. The
+// centre, 100 pixels per unit), GameObject prefab assets from .prefab entries (prefab views, read
+// as Resources.Load reads them), TextAsset from any entry, Font named after any entry. The
 // same asset is returned until destroyed. An absent asset gives null; an absent or unreadable
 // file, or a file already open in another live bundle, gives null with an error logged, as in
 // Unity.
@@ -157,6 +158,10 @@ namespace UnityEngine
             {
                 return IsImage(entry);
             }
+            if (type == typeof(GameObject))
+            {
+                return Path.GetExtension(entry).ToLowerInvariant() == ".prefab";
+            }
             return type == typeof(Object) || type == typeof(TextAsset) || type == typeof(Font);
         }
 
@@ -200,6 +205,10 @@ namespace UnityEngine
             else if (type == typeof(Font))
             {
                 asset = new Font(assetName);
+            }
+            else if (type == typeof(GameObject))
+            {
+                asset = PrefabLoader.Load(System.Text.Encoding.UTF8.GetString(data), mPath + "!" + entry, assetName);
             }
             else
             {

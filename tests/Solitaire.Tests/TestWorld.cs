@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +12,16 @@ using Xunit;
 /// </summary>
 public static class TestWorld
 {
+    /// <summary>
+    /// Downloads, the host's config fetch and the server stand-in all wait on the thread pool,
+    /// whose slow start of new threads on a machine with few cores would hold their answers back
+    /// for half a second and more.
+    /// </summary>
+    static TestWorld()
+    {
+        ThreadPool.SetMinThreads(16, 16);
+    }
+
     public static string Fresh()
     {
         string dir = Path.Combine(Path.GetTempPath(), "solitaire-tests", Guid.NewGuid().ToString("N"));
@@ -70,5 +81,21 @@ public static class TestWorld
         {
             EngineLoop.RunFrame();
         }
+    }
+
+    /// <summary>
+    /// Runs frames, giving the server time to answer, until done holds.
+    /// </summary>
+    public static void RunUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 5000 && !done(); i++)
+        {
+            EngineLoop.RunFrame();
+            if (i % 10 == 9)
+            {
+                Thread.Sleep(1);
+            }
+        }
+        Assert.True(done());
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -29,22 +28,6 @@ public class ThemeStoreTests : IDisposable
         return UnityEngine.Object.FindObjectOfType<DialogManager>().dialogs;
     }
 
-    /// <summary>
-    /// Runs frames, giving the server time to answer, until done holds.
-    /// </summary>
-    private static void RunUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 5000 && !done(); i++)
-        {
-            EngineLoop.RunFrame();
-            if (i % 10 == 9)
-            {
-                Thread.Sleep(1);
-            }
-        }
-        Assert.True(done());
-    }
-
     private static void Click(string path)
     {
         PointerInput.Click(GameObject.Find(path));
@@ -59,7 +42,7 @@ public class ThemeStoreTests : IDisposable
     private static void OpenPicker()
     {
         Click("ButtonTheme");
-        RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 2);
+        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 2);
     }
 
     /// <summary>
@@ -105,7 +88,7 @@ public class ThemeStoreTests : IDisposable
 
         PointerInput.Click(Cell<ThemeItem>(c => c.bean, 2001001).button.gameObject);
         Assert.Contains(Dialogs(), d => d is DialogDownloadProgressController);
-        RunUntil(() => !Dialogs().Any(d => d is DialogDownloadProgressController));
+        TestWorld.RunUntil(() => !Dialogs().Any(d => d is DialogDownloadProgressController));
 
         Assert.Equal(500, Prefs.Instance.GetInt(Prefs.COIN));
         Assert.Equal(1, OwnedItems.GetInstance().GetOwnedCount(2001001));
@@ -143,18 +126,18 @@ public class ThemeStoreTests : IDisposable
 
         Click("ButtonBackdrop");
         PointerInput.Click(GameObject.Find("ItemsHot/StoreItemBackdrop(Clone)/Button"));
-        RunUntil(() => GameTheme.instance.GetAppliedID(ThemeConfigType.Backdrop) == "2011001");
+        TestWorld.RunUntil(() => GameTheme.instance.GetAppliedID(ThemeConfigType.Backdrop) == "2011001");
         Assert.True(GameTheme.instance.IsUseCommonTheme());
         Click("DialogPickBackdrop(Clone)/ButtonClose");
 
         Click("ButtonCardFace");
         PointerInput.Click(GameObject.Find("ItemsHot/StoreItemCardFace(Clone)/Button"));
-        RunUntil(() => GameTheme.instance.GetAppliedID(ThemeConfigType.CardFace) == "2021001");
+        TestWorld.RunUntil(() => GameTheme.instance.GetAppliedID(ThemeConfigType.CardFace) == "2021001");
         Click("DialogPickCardFace(Clone)/ButtonClose");
 
         Click("ButtonCardBack");
         PointerInput.Click(GameObject.Find("ItemsHot/StoreItemCardBack(Clone)/Button"));
-        RunUntil(() => GameTheme.instance.GetAppliedID(ThemeConfigType.CardBack) == "2031001");
+        TestWorld.RunUntil(() => GameTheme.instance.GetAppliedID(ThemeConfigType.CardBack) == "2031001");
         AssertCardsShow(2021001, 2031001);
         Assert.Same(Asset<Sprite>(2011001, "Backdrop/desk.jpg"), GameObject.Find("Background").GetComponent<SpriteRenderer>().sprite);
 
@@ -173,17 +156,17 @@ public class ThemeStoreTests : IDisposable
         Environment.SetEnvironmentVariable("SOLITAIRE_STORE_DOMAIN", "http://127.0.0.1:1");
         TestWorld.Launch();
         Click("ButtonTheme");
-        RunUntil(() => GameObject.Find("ButtonRefresh") != null);
+        TestWorld.RunUntil(() => GameObject.Find("ButtonRefresh") != null);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<ThemeItem>());
 
         Environment.SetEnvironmentVariable("SOLITAIRE_STORE_DOMAIN", store);
         Click("ButtonRefresh");
-        RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 2);
+        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 2);
 
         Click("ButtonBackdrop");
         Assert.NotNull(GameObject.Find("PanelNoConnection"));
         Click("PanelNoConnection/ButtonRefresh");
-        RunUntil(() => GameObject.Find("ItemsHot/StoreItemBackdrop(Clone)") != null);
+        TestWorld.RunUntil(() => GameObject.Find("ItemsHot/StoreItemBackdrop(Clone)") != null);
         Assert.Null(GameObject.Find("PanelNoConnection"));
         Assert.Empty(EngineLoop.Exceptions);
     }
@@ -194,7 +177,7 @@ public class ThemeStoreTests : IDisposable
         TestWorld.Launch();
         Assert.False(GameObject.Find("ButtonTheme").transform.Find("RedDot").gameObject.activeSelf);
         OpenPicker();
-        RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().All(c => c.transform.Find("Preview").gameObject.activeSelf));
+        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().All(c => c.transform.Find("Preview").gameObject.activeSelf));
         Assert.All(UnityEngine.Object.FindObjectsOfType<ThemeItem>(), c => Assert.NotNull(c.transform.Find("Preview").GetComponent<RawImage>().texture));
 
         // The store's first version is news for each part.
@@ -203,7 +186,7 @@ public class ThemeStoreTests : IDisposable
         Assert.NotNull(GameObject.Find("ButtonCardFace/RedDot"));
 
         Click("ButtonBackdrop");
-        RunUntil(() => UnityEngine.Object.FindObjectsOfType<StoreItem>().All(c => c.transform.Find("Preview").gameObject.activeSelf));
+        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<StoreItem>().All(c => c.transform.Find("Preview").gameObject.activeSelf));
         Click("DialogPickBackdrop(Clone)/ButtonClose");
         Assert.Null(GameObject.Find("ButtonBackdrop/RedDot"));
 
@@ -231,7 +214,7 @@ public class ThemeStoreTests : IDisposable
             }
             GameObject.Find("DialogGoldFinger(Clone)/InputField").GetComponent<InputField>().text = "win";
             Click("DialogGoldFinger(Clone)/ButtonOk");
-            RunUntil(() => GameObject.Find("ButtonSkipCelebrate") != null);
+            TestWorld.RunUntil(() => GameObject.Find("ButtonSkipCelebrate") != null);
             Assert.Equal(1, OwnedItems.GetInstance().GetOwnedCount(1010001));
 
             Click("ButtonSkipCelebrate");
@@ -241,7 +224,7 @@ public class ThemeStoreTests : IDisposable
             Click("DrawRewardCard/Card1/CardBack");
             TestWorld.RunFrames(360);
             Click("ButtonNewGame1");
-            RunUntil(() => Dialogs().Any(d => d is DialogAwardItemController));
+            TestWorld.RunUntil(() => Dialogs().Any(d => d is DialogAwardItemController));
 
             Click("DialogAwardItem(Clone)/ButtonUse");
             Assert.Equal("1010001", GameTheme.instance.GetAppliedID(ThemeConfigType.Backdrop));
