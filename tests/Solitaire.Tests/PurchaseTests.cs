@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -176,6 +177,16 @@ public class PurchaseTests : IDisposable
         int gained = Coins() - coins;
         Assert.True(gained == 5000 || gained == 10000);
         Assert.Equal((gained == 5000 ? "THEME + " : "") + gained + " COINS", Assert.Single(Show.VisibleTexts(reward.gameObject)));
+
+        // A subscriber's magic sticks are unlimited: the next game gives them and a use keeps the count.
+        DialogManager.Instance.CloseAll();
+        Game game = Game.GetInstance();
+        game.StartNewGame(true);
+        TestWorld.RunFrames(120);
+        PointerInput.Click(GameObject.Find("ButtonMagicStick"));
+        Click(Assert.IsType<DialogUseMagicController>(Dialogs().Last()), "ButtonUseStick", 150);
+        Assert.Equal(1, game.gameView[ContainerType.FOUNDATION].Sum(column => column.Count));
+        Assert.Equal(16777215, game.magicStickCount);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
