@@ -220,4 +220,19 @@ public class ActivityTests : IDisposable
         Assert.Null(Find(Menu(), "Frame/ActivityGameMenu(Clone)"));
         Assert.Null(Find(WinToTheChest(game), "PanelReward/ActivityChest(Clone)"));
     }
+
+    [Fact]
+    public void PrechecksNegateWithNotAndRefuseUnknownFunctions()
+    {
+        TestWorld.Fresh();
+        Prefs.Instance.SetString("activity_mutexs", "spring_pack");
+        var mutex = SimpleJSON.JSON.Parse("[\"spring_pack\"]");
+        var owned = SimpleJSON.JSON.Parse("{\"items\":[{\"category\":\"theme\",\"id\":1000000}]}");
+
+        Assert.False(Prechecker.RunCheck("ActivityMutexAvailable", mutex));
+        Assert.True(Prechecker.RunCheck("NotActivityMutexAvailable", mutex));
+        Assert.True(Prechecker.RunCheck("NotItemsNotBought", owned));
+        Assert.False(Prechecker.RunCheck("NotAlwaysTrue", owned));
+        Assert.False(Prechecker.RunCheck("Sometimes", owned));
+    }
 }
