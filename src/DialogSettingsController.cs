@@ -76,40 +76,38 @@ public class DialogSettingsController : DialogController
         this.toggleDrawMode.targetGraphic.GetComponent<Image>().enabled = !isOn;
         if (!this.mDontTriggerToggleDrawMode)
         {
-            // Stored as the number of cards drawn: 3 when on, 1 when off. Compared directly
-            // against gameView.maxDrawCount below.
-            Prefs.Instance.SetInt("draw_mode", isOn ? 3 : 1);
-            Prefs.Instance.Save();
-            // The prompt shows only during a running game whose draw count differs from the new
-            // setting. Otherwise the setting simply applies to the next game.
-            if (this.game.currentState == Game.State.RunningPlaying || this.game.currentState == Game.State.RunningPreparing)
+            ChangeDrawMode(this.game, isOn);
+        }
+    }
+
+    /// <summary>
+    /// Saves the draw mode and, during a running game that draws otherwise, asks whether to start
+    /// a new game with it. The mode view chooses the draw mode through here too.
+    /// </summary>
+    public static void ChangeDrawMode(Game game, bool isOn)
+    {
+        // Stored as the number of cards drawn: 3 when on, 1 when off. Compared directly
+        // against gameView.maxDrawCount below.
+        Prefs.Instance.SetInt("draw_mode", isOn ? 3 : 1);
+        Prefs.Instance.Save();
+        // The prompt shows only during a running game whose draw count differs from the new
+        // setting. Otherwise the setting simply applies to the next game.
+        if (game.currentState == Game.State.RunningPlaying || game.currentState == Game.State.RunningPreparing)
+        {
+            if (game.gameView.maxDrawCount != Prefs.Instance.GetInt("draw_mode"))
             {
-                if (this.game.gameView.maxDrawCount != Prefs.Instance.GetInt("draw_mode"))
+                string text;
+                if (Prefs.Instance.GetInt("draw_mode") == 3)
                 {
-                    string text;
-                    if (Prefs.Instance.GetInt("draw_mode") == 3)
-                    {
-                        text = string.Format("BY TURNING {0} 3 CARDS MODE, YOU CAN START A NEW GAME IN {1} CARDS MODE OR RESUME THE CURRENT MODE AND START NEXT GAME IN {2} CARDS MODE.", "ON", 3, 3);
-                    }
-                    else
-                    {
-                        text = string.Format("BY TURNING {0} 3 CARDS MODE, YOU CAN START A NEW GAME IN {1} CARDS MODE OR RESUME THE CURRENT MODE AND START NEXT GAME IN {2} CARDS MODE.", "OFF", 1, 1);
-                    }
-                    // Left "RESUME" has no callback and only closes the prompt; the saved setting
-                    // applies from the next game. Right "NEW GAME" restarts now.
-                    DialogTwoButtonsController.Show(text, "RESUME", DialogTwoButtonsController.ButtonColor.GREEN, "NEW GAME", DialogTwoButtonsController.ButtonColor.GREEN, null, delegate(DialogController a)
-                    {
-                        Game.StartGameReturn startGameReturn = this.game.StartNewGame(true);
-                        // StartNewGame may return null; the start stats are sent only when a game
-                        // was started.
-                        if (startGameReturn != null)
-                        {
-                            AppUtils.Upload101("solitaire_game_open", string.Empty, "4", StatCode.GetTab(this.game.mode, startGameReturn.scoringMethod, startGameReturn.drawCount), true);
-                            AppUtils.Upload103("solitaire_game_open", string.Empty, "4", StatCode.GetTab(this.game.mode, startGameReturn.scoringMethod, startGameReturn.drawCount));
-                        }
-                        DialogManager.Instance.CloseAll();
-                    });
+                    text = string.Format("BY TURNING {0} 3 CARDS MODE, YOU CAN START A NEW GAME IN {1} CARDS MODE OR RESUME THE CURRENT MODE AND START NEXT GAME IN {2} CARDS MODE.", "ON", 3, 3);
                 }
+                else
+                {
+                    text = string.Format("BY TURNING {0} 3 CARDS MODE, YOU CAN START A NEW GAME IN {1} CARDS MODE OR RESUME THE CURRENT MODE AND START NEXT GAME IN {2} CARDS MODE.", "OFF", 1, 1);
+                }
+                // Left "RESUME" has no callback and only closes the prompt; the saved setting
+                // applies from the next game. Right "NEW GAME" restarts now.
+                AskResumeOrNewGame(game, text);
             }
         }
     }
@@ -119,44 +117,60 @@ public class DialogSettingsController : DialogController
         this.toggleVegas.targetGraphic.GetComponent<Image>().enabled = !isOn;
         if (!this.mDontTriggerToggleVegas)
         {
-            Prefs.Instance.SetBool("vegas", isOn);
-            Prefs.Instance.Save();
+            ChangeVegas(this.game, isOn);
             // Changing Vegas also resets the cumulative toggle. It is suppressed so that write
             // does not overwrite the stored cumulative flag.
             this.mDontTriggerToggleVegasCumulative = true;
             this.toggleVegasCumulative.isOn = (Prefs.Instance.GetBool("vegas_cumulative") && Prefs.Instance.GetBool("vegas"));
             this.toggleVegasCumulative.interactable = isOn;
             this.mDontTriggerToggleVegasCumulative = false;
-            bool flag = Prefs.Instance.GetBool("vegas");
-            // Both Vegas scoring variants count as Vegas, so switching only cumulative never
-            // prompts.
-            bool flag2 = this.game.scoringMethod == ScoringMethod.VEGAS || this.game.scoringMethod == ScoringMethod.VEGAS_CUMULATIVE;
-            if (this.game.currentState == Game.State.RunningPlaying || this.game.currentState == Game.State.RunningPreparing)
+        }
+    }
+
+    /// <summary>
+    /// Saves Vegas scoring and, during a running game scored otherwise, asks whether to start a
+    /// new game with it. The mode view chooses Vegas through here too.
+    /// </summary>
+    public static void ChangeVegas(Game game, bool isOn)
+    {
+        Prefs.Instance.SetBool("vegas", isOn);
+        Prefs.Instance.Save();
+        bool flag = Prefs.Instance.GetBool("vegas");
+        // Both Vegas scoring variants count as Vegas, so switching only cumulative never
+        // prompts.
+        bool flag2 = game.scoringMethod == ScoringMethod.VEGAS || game.scoringMethod == ScoringMethod.VEGAS_CUMULATIVE;
+        if (game.currentState == Game.State.RunningPlaying || game.currentState == Game.State.RunningPreparing)
+        {
+            if (flag != flag2)
             {
-                if (flag != flag2)
+                string text;
+                if (Prefs.Instance.GetBool("vegas"))
                 {
-                    string text;
-                    if (Prefs.Instance.GetBool("vegas"))
-                    {
-                        text = string.Format("BY TURNING {0} VEGAS MODE, YOU CAN START A NEW GAME IN {1} OR RESUME THE CURRENT MODE AND START NEXT GAME IN {1}.", "ON", "VEGAS MODE");
-                    }
-                    else
-                    {
-                        text = string.Format("BY TURNING {0} VEGAS MODE, YOU CAN START A NEW GAME IN {1} OR RESUME THE CURRENT MODE AND START NEXT GAME IN {1}.", "OFF", "STANDARD MODE");
-                    }
-                    DialogTwoButtonsController.Show(text, "RESUME", DialogTwoButtonsController.ButtonColor.GREEN, "NEW GAME", DialogTwoButtonsController.ButtonColor.GREEN, null, delegate(DialogController a)
-                    {
-                        Game.StartGameReturn startGameReturn = this.game.StartNewGame(true);
-                        if (startGameReturn != null)
-                        {
-                            AppUtils.Upload101("solitaire_game_open", string.Empty, "4", StatCode.GetTab(this.game.mode, startGameReturn.scoringMethod, startGameReturn.drawCount), true);
-                            AppUtils.Upload103("solitaire_game_open", string.Empty, "4", StatCode.GetTab(this.game.mode, startGameReturn.scoringMethod, startGameReturn.drawCount));
-                        }
-                        DialogManager.Instance.CloseAll();
-                    });
+                    text = string.Format("BY TURNING {0} VEGAS MODE, YOU CAN START A NEW GAME IN {1} OR RESUME THE CURRENT MODE AND START NEXT GAME IN {1}.", "ON", "VEGAS MODE");
                 }
+                else
+                {
+                    text = string.Format("BY TURNING {0} VEGAS MODE, YOU CAN START A NEW GAME IN {1} OR RESUME THE CURRENT MODE AND START NEXT GAME IN {1}.", "OFF", "STANDARD MODE");
+                }
+                AskResumeOrNewGame(game, text);
             }
         }
+    }
+
+    private static void AskResumeOrNewGame(Game game, string text)
+    {
+        DialogTwoButtonsController.Show(text, "RESUME", DialogTwoButtonsController.ButtonColor.GREEN, "NEW GAME", DialogTwoButtonsController.ButtonColor.GREEN, null, delegate(DialogController a)
+        {
+            Game.StartGameReturn startGameReturn = game.StartNewGame(true);
+            // StartNewGame may return null; the start stats are sent only when a game
+            // was started.
+            if (startGameReturn != null)
+            {
+                AppUtils.Upload101("solitaire_game_open", string.Empty, "4", StatCode.GetTab(game.mode, startGameReturn.scoringMethod, startGameReturn.drawCount), true);
+                AppUtils.Upload103("solitaire_game_open", string.Empty, "4", StatCode.GetTab(game.mode, startGameReturn.scoringMethod, startGameReturn.drawCount));
+            }
+            DialogManager.Instance.CloseAll();
+        });
     }
 
     public void OnClickToggleVegasCumulative(bool isOn)
@@ -164,9 +178,14 @@ public class DialogSettingsController : DialogController
         this.toggleVegasCumulative.targetGraphic.GetComponent<Image>().enabled = !isOn;
         if (!this.mDontTriggerToggleVegasCumulative)
         {
-            Prefs.Instance.SetBool("vegas_cumulative", isOn);
-            Prefs.Instance.Save();
+            ChangeVegasCumulative(isOn);
         }
+    }
+
+    public static void ChangeVegasCumulative(bool isOn)
+    {
+        Prefs.Instance.SetBool("vegas_cumulative", isOn);
+        Prefs.Instance.Save();
     }
 
     public void OnClickToggleAutoHint(bool isOn)

@@ -202,6 +202,29 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
+    public void ModeViewChoosesDrawThreeForANewGame()
+    {
+        Game game = TestWorld.Launch();
+        string dealt = Ids(game.gameView[ContainerType.TABLEAU]);
+        Click("ButtonMode");
+        ModeViewController view = Top<ModeViewController>();
+        Assert.False(Find(view, "ToggleVegasCumulative").GetComponent<Toggle>().interactable);
+        Click(view, "ToggleDrawMode");
+        Assert.Equal(3, Prefs.Instance.GetInt("draw_mode"));
+        Answer("BY TURNING ON 3 CARDS MODE", "ButtonRightG");
+        TestWorld.RunFrames(120);
+        Assert.Empty(Dialogs());
+        Assert.NotEqual(dealt, Ids(game.gameView[ContainerType.TABLEAU]));
+        List<CardModel>[] deck = game.gameView[ContainerType.DECK];
+        PointerInput.Tap(game.gameView.GetGameObjectWithCardId(deck[0][^1].id));
+        TestWorld.RunFrames(30);
+        Assert.Equal(3, deck[1].Count);
+
+        Click("ButtonMode");
+        Assert.True(Find(Top<ModeViewController>(), "ToggleDrawMode").GetComponent<Toggle>().isOn);
+    }
+
+    [Fact]
     public void SettingsWriteTheirPrefsAndAskTheHost()
     {
         Game game = TestWorld.Launch();
