@@ -178,6 +178,26 @@ public class MenuTests : IDisposable
     }
 
     [Fact]
+    public void RecordsShowTheFiguresOfAWin()
+    {
+        HostSettings("forceEnableGoldenFinger", "true");
+        TestWorld.Launch();
+        DialogGameResultController result = WinByGoldFinger();
+        Click(Menu(), "ButtonRecord");
+        InformationViewController records = Top<InformationViewController>();
+        Assert.Equal("Draw 1 games played: 1", TextOf(records, "TextOneCardPlayed"));
+        Assert.Equal("Draw 1 games won: 1", TextOf(records, "TextOneCardWon"));
+        Assert.Equal("Draw 1 best score: " + TextOf(result, "TextScore"), TextOf(records, "TextOneCardBestScore"));
+        Assert.Equal("Draw 1 fewest moves: " + TextOf(result, "TextMove"), TextOf(records, "TextOneCardFewestMoves"));
+        Assert.Equal("Draw 1 shortest time: " + TextOf(result, "TextTime"), TextOf(records, "TextOneCardShortestTime"));
+        Assert.Equal("Draw 1 time played: " + TextOf(result, "TextTime"), TextOf(records, "TextOneCardTimePlayed"));
+        Assert.Equal("Draw 3 games played: 0", TextOf(records, "TextThreeCardsPlayed"));
+        Assert.Equal("Draw 3 fewest moves: -", TextOf(records, "TextThreeCardsFewestMoves"));
+        Assert.Equal("Draw 3 shortest time: -", TextOf(records, "TextThreeCardsShortestTime"));
+        Assert.Equal("Best win streak: 1", TextOf(records, "TextBestWinStreak"));
+    }
+
+    [Fact]
     public void ModeViewAndQuitPromptFollowTheDailyChallenge()
     {
         Game game = TestWorld.Launch();
@@ -348,18 +368,24 @@ public class MenuTests : IDisposable
         Assert.False(PlayerPrefs.HasKey(Prefs.COIN));
     }
 
+    // Wins by the gold finger; the result dialog shows once the game's end has played.
+    private static DialogGameResultController WinByGoldFinger()
+    {
+        GoldFinger("win");
+        for (int i = 0; i < 6000 && !Dialogs().Any(d => d is DialogGameResultController); i++)
+        {
+            EngineLoop.RunFrame();
+        }
+        return Top<DialogGameResultController>();
+    }
+
     // Wins by the gold finger and takes the result dialog's reward to its new-game button.
     private static void WinAndAskForANewGame(int installedHoursAgo)
     {
         string hostPrefs = new AndroidHost.SharedPreferences("host").filePath;
         Directory.CreateDirectory(Path.GetDirectoryName(hostPrefs));
         File.WriteAllText(hostPrefs, "{\"install_time\":" + (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - installedHoursAgo * 3600000L) + "}");
-        GoldFinger("win");
-        for (int i = 0; i < 6000 && !Dialogs().Any(d => d is DialogGameResultController); i++)
-        {
-            EngineLoop.RunFrame();
-        }
-        DialogGameResultController result = Top<DialogGameResultController>();
+        DialogGameResultController result = WinByGoldFinger();
         Click(result, "ButtonGetReward");
         Click(result, "ButtonChest");
         TestWorld.RunFrames(120);
