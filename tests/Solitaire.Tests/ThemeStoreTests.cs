@@ -42,7 +42,7 @@ public class ThemeStoreTests : IDisposable
     private static void OpenPicker()
     {
         Click("ButtonTheme");
-        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 2);
+        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 3);
     }
 
     /// <summary>
@@ -161,7 +161,7 @@ public class ThemeStoreTests : IDisposable
 
         Environment.SetEnvironmentVariable("SOLITAIRE_STORE_DOMAIN", store);
         Click("ButtonRefresh");
-        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 2);
+        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 3);
 
         Click("ButtonBackdrop");
         Assert.NotNull(GameObject.Find("PanelNoConnection"));
@@ -195,6 +195,20 @@ public class ThemeStoreTests : IDisposable
         OpenPicker();
         Assert.Null(GameObject.Find("ButtonBackdrop/RedDot"));
         Assert.NotNull(GameObject.Find("ButtonCardFace/RedDot"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheFreeTrialOnTheSecondThemeOpensTheSubscription()
+    {
+        TestWorld.Launch();
+        OpenPicker();
+        Assert.Equal(new[] { 2001002 }, UnityEngine.Object.FindObjectsOfType<ThemeItem>().Where(c => c.transform.Find("ButtonTrySubs").gameObject.activeSelf).Select(c => c.bean.id));
+
+        Click("ButtonTrySubs");
+        Assert.IsType<DialogSubscriptionController>(Dialogs().Last());
+        Assert.Equal(2001002, IapManager.subsRewardThemeId);
+        IapManager.subsRewardThemeId = 0;
         Assert.Empty(EngineLoop.Exceptions);
     }
 
