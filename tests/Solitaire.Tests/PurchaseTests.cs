@@ -249,7 +249,7 @@ public class PurchaseTests : IDisposable
         reward.OnClickClose();
 
         Redeem("NEWTHEME", 30);
-        Assert.Equal(1, OwnedItems.GetInstance().GetOwnedCount(1000001));
+        Assert.Equal(1, OwnedItems.GetInstance().GetOwnedCount(2001001));
         reward = Assert.IsType<DialogReward>(Assert.Single(Dialogs()));
         Assert.Equal(new[] { "You got a theme" }, Show.VisibleTexts(reward.gameObject));
         Assert.Equal("img_reward_theme", reward.GetComponentInChildren<Image>().sprite.name);
