@@ -27,7 +27,7 @@ public static class Program
         Console.OutputEncoding = new UTF8Encoding(false);
         if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SOLITAIRE_STORE_DOMAIN")))
         {
-            string server = GameServer.StoreServer.Start(0);
+            string server = StartServer();
             Environment.SetEnvironmentVariable("SOLITAIRE_STORE_DOMAIN", server);
             Environment.SetEnvironmentVariable("SOLITAIRE_CONFIG_URL", server + "/");
         }
@@ -55,6 +55,20 @@ public static class Program
         }
         Application.Quit();
         return 0;
+    }
+
+    // The stand-in's own port 9001 when it is free, so that the store's URLs (and the thumbnails
+    // cached by them) stay the same from one launch to the next; a free port otherwise.
+    private static string StartServer()
+    {
+        try
+        {
+            return GameServer.StoreServer.Start(9001);
+        }
+        catch (System.Net.HttpListenerException)
+        {
+            return GameServer.StoreServer.Start(0);
+        }
     }
 
     private static void Execute(string line)

@@ -28,11 +28,11 @@ public class ThemeThumbLoader : Observable {
 	}
 
 	/// <summary>
-	/// The cache file name is the URL's string hash. A hash collision between two URLs would share
-	/// one file.
+	/// The cache file name is the MD5 of the URL, the same in every run, so a thumbnail cached
+	/// once is found again at the next launch.
 	/// </summary>
 	public static string GetCacheFullPath(string url) {
-		string fileName = url.GetHashCode () + "";
+		string fileName = Cipher.EncryptMD5 (url);
 		return Path.Combine (Application.temporaryCachePath, fileName);
 	}
 
@@ -130,7 +130,7 @@ public class ThemeThumbLoader : Observable {
             return true;
         }
 
-        string cacheFileName = Path.Combine (Application.temporaryCachePath, bean.thumbUrl.GetHashCode () + string.Empty);
+        string cacheFileName = GetCacheFullPath (bean.thumbUrl);
         string bundlePath = ThemePathUtils.GetBundlePath (bean.id + string.Empty, false);
         if (File.Exists (bundlePath)) {
             return true;

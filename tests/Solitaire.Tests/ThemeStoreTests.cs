@@ -199,6 +199,22 @@ public class ThemeStoreTests : IDisposable
     }
 
     [Fact]
+    public void AThumbnailCachedByAnEarlierLaunchIsFoundUnderTheSameName()
+    {
+        TestWorld.Fresh();
+        ThemeBean bean = ThemeParser.GetBean(2001001);
+        bean.thumbUrl = "http://127.0.0.1:1/thumbs/2001001.png";
+        // The name an earlier launch gave its cache file: the MD5 of the address.
+        File.Copy(Path.Combine(GameServer.StoreServer.dataPath, "thumbs", "2001001.png"), Path.Combine(Application.temporaryCachePath, "0c7f16c7bb0e5310ae2a4ff88affbda6"));
+
+        Assert.True(ThemeThumbLoader.instance.CheckIfThumbHasLoad(bean));
+        Texture2D shown = null;
+        ThemeThumbLoader.instance.GetThumbTexture(bean, ThemeConfigType.MainTheme, (texture, cached) => shown = texture);
+        TestWorld.RunUntil(() => shown != null);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void TheFreeTrialOnTheSecondThemeOpensTheSubscription()
     {
         TestWorld.Launch();
