@@ -42,7 +42,7 @@ public class ThemeStoreTests : IDisposable
     private static void OpenPicker()
     {
         Click("ButtonTheme");
-        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 2);
+        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 3);
     }
 
     /// <summary>
@@ -161,7 +161,7 @@ public class ThemeStoreTests : IDisposable
 
         Environment.SetEnvironmentVariable("SOLITAIRE_STORE_DOMAIN", store);
         Click("ButtonRefresh");
-        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 2);
+        TestWorld.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ThemeItem>().Length == 3);
 
         Click("ButtonBackdrop");
         Assert.NotNull(GameObject.Find("PanelNoConnection"));
@@ -195,6 +195,36 @@ public class ThemeStoreTests : IDisposable
         OpenPicker();
         Assert.Null(GameObject.Find("ButtonBackdrop/RedDot"));
         Assert.NotNull(GameObject.Find("ButtonCardFace/RedDot"));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AThumbnailCachedByAnEarlierLaunchIsFoundUnderTheSameName()
+    {
+        TestWorld.Fresh();
+        ThemeBean bean = ThemeParser.GetBean(2001001);
+        bean.thumbUrl = "http://127.0.0.1:1/thumbs/2001001.png";
+        // The name an earlier launch gave its cache file: the MD5 of the address.
+        File.Copy(Path.Combine(GameServer.StoreServer.dataPath, "thumbs", "2001001.png"), Path.Combine(Application.temporaryCachePath, "0c7f16c7bb0e5310ae2a4ff88affbda6"));
+
+        Assert.True(ThemeThumbLoader.instance.CheckIfThumbHasLoad(bean));
+        Texture2D shown = null;
+        ThemeThumbLoader.instance.GetThumbTexture(bean, ThemeConfigType.MainTheme, (texture, cached) => shown = texture);
+        TestWorld.RunUntil(() => shown != null);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void TheFreeTrialOnTheSecondThemeOpensTheSubscription()
+    {
+        TestWorld.Launch();
+        OpenPicker();
+        Assert.Equal(new[] { 2001002 }, UnityEngine.Object.FindObjectsOfType<ThemeItem>().Where(c => c.transform.Find("ButtonTrySubs").gameObject.activeSelf).Select(c => c.bean.id));
+
+        Click("ButtonTrySubs");
+        Assert.IsType<DialogSubscriptionController>(Dialogs().Last());
+        Assert.Equal(2001002, IapManager.subsRewardThemeId);
+        IapManager.subsRewardThemeId = 0;
         Assert.Empty(EngineLoop.Exceptions);
     }
 
