@@ -53,7 +53,7 @@ public class CardDistributionSelector
     {
         int days = GetIntervalDays(time);
         int index = days % sData.Count;
-        if (days < 0)
+        if (index < 0)
         {
             index += sData.Count;
         }

@@ -36,6 +36,7 @@ public class DialogAwardItemController : DialogController
 		if (needDestroy) {
 			Destroy (image.texture);
 		}
+		base.OnDestroy ();
 	}
 
 	public void OnClickButtonUse ()

@@ -325,10 +325,10 @@ public class Game : MonoBehaviour
 
 	private int GetRandomGameNum()
 	{
-		// Seeds Unity's global random from the current second, so two calls within the same second
-		// return the same game number, and it also resets the sequence that other code using
-		// UnityEngine.Random relies on.
-		int timestamp = (int)(DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+		// Seeds Unity's global random from the clock's ticks, so two calls within the same second
+		// still differ; it also resets the sequence that other code using UnityEngine.Random
+		// relies on.
+		int timestamp = (int)DateTime.UtcNow.Ticks;
 		UnityEngine.Random.InitState(timestamp);
 		// Range with int bounds excludes the max, so numbers run 1..int.MaxValue-1.
 		return UnityEngine.Random.Range(1, int.MaxValue);
@@ -553,12 +553,10 @@ public class Game : MonoBehaviour
 				scoreBonus = -52;
 				break;
 			case ScoringMethod.VEGAS_CUMULATIVE:    // 维加斯累计计分：起始分数=(上次分数-52)
-				// Cumulative Vegas carries the stored score forward minus the 52 stake, and writes
-				// it back right away, so the stake is charged even if the game is then abandoned.
-				// Example: a stored 30 starts the new game at -22.
+				// Cumulative Vegas carries the stored score forward minus the 52 stake, and a new
+				// deal below writes it back right away, so the stake is charged even if the game is
+				// then abandoned. Example: a stored 30 starts the new game at -22.
 				scoreBonus = Prefs.Instance.GetInt("vegas_cumulative_score") - 52;
-				Prefs.Instance.SetInt("vegas_cumulative_score", scoreBonus);
-				Prefs.Instance.Save();
 				break;
 			default: break;
 		}
@@ -605,6 +603,11 @@ public class Game : MonoBehaviour
 		if (Prefs.Instance.GetBool("game_is_end") || CheckOver())
 		{
 			Prefs.Instance.SetBool("game_is_end", false);
+			if (newScoringMethod == ScoringMethod.VEGAS_CUMULATIVE)
+			{
+				Prefs.Instance.SetInt("vegas_cumulative_score", scoreBonus);
+				Prefs.Instance.Save();
+			}
 			ResetMoveCount();
 			ResetTimer();
 			ResetScore(scoreBonus);
@@ -633,7 +636,7 @@ public class Game : MonoBehaviour
 		// Restart needs a dealt game to replay; from Empty it returns null and nothing changes.
 		if (currentState == State.RunningPreparing || currentState == State.RunningPlaying || currentState == State.RunningEnd)
 		{
-			scoringMethod = Prefs.Instance.GetScoringMethod();
+			scoringMethod = mode == Mode.DailyChallenge ? ScoringMethod.STANDARD : Prefs.Instance.GetScoringMethod();
 			int scoreBonus = 0;
 			switch (scoringMethod)
 			{

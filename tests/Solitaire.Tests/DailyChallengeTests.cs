@@ -121,6 +121,7 @@ public class DailyChallengeTests : IDisposable
     public void CalendarShowsTheMonthsAndStartsThePickedDayWhoseWinIsRecorded()
     {
         Game game = LaunchToWin();
+        Prefs.Instance.SetBool("vegas", true);
         DateTime today = DateTime.Today;
         DateTime last = today.AddMonths(-1);
         Prefs.Instance.SetString(Prefs.DAILY_CHALLENGE_RECORD, "{\"array\":[{\"year\":" + last.Year + ",\"month\":" + last.Month + ",\"day\":5}]}");
@@ -149,6 +150,9 @@ public class DailyChallengeTests : IDisposable
         Assert.Equal(Game.Mode.DailyChallenge, game.mode);
         Assert.Equal(new[] { today.Year, today.Month, day }, new[] { game.year, game.month, game.day });
         Assert.Equal(1, game.gameView.maxDrawCount);
+        Assert.Equal(ScoringMethod.STANDARD, game.scoringMethod);
+        Click(GameObject.Find("ButtonGame"));
+        Click(Find(Top<DialogGameController>(), "ButtonReplay"));
         Assert.Equal(ScoringMethod.STANDARD, game.scoringMethod);
         NumberedBasicGameData deal = new NumberedBasicGameData(1, CardDistributionSelector.GetDistributionValue(new DateTime(today.Year, today.Month, day)));
         deal.DealCards();

@@ -84,6 +84,7 @@ public class ModelTests
         Assert.Equal(CardDistributionSelector.GetGameNumber(5), CardDistributionSelector.GetDistributionValue(start.AddDays(5)));
         Assert.Equal(CardDistributionSelector.GetGameNumber(3), CardDistributionSelector.GetDistributionValue(start.AddDays(capacity + 3)));
         Assert.Equal(CardDistributionSelector.GetGameNumber(capacity - 1), CardDistributionSelector.GetDistributionValue(start.AddDays(-1)));
+        Assert.Equal(CardDistributionSelector.GetGameNumber(0), CardDistributionSelector.GetDistributionValue(start.AddDays(-capacity)));
     }
 
     [Fact]

@@ -204,6 +204,10 @@ public class TableTests : IDisposable
 
         Assert.Equal("00:02 SCORE: $-17 MOVE: 1", Status());
         Assert.Equal(-22, Prefs.Instance.GetInt("vegas_cumulative_score"));
+
+        Restart();
+        Assert.Equal("00:02 SCORE: $-17 MOVE: 1", Status());
+        Assert.Equal(-22, Prefs.Instance.GetInt("vegas_cumulative_score"));
     }
 
     [Theory]

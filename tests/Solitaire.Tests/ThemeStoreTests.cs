@@ -256,7 +256,10 @@ public class ThemeStoreTests : IDisposable
             Click("ButtonNewGame1");
             TestWorld.RunUntil(() => Dialogs().Any(d => d is DialogAwardItemController));
 
+            var heard = new List<DialogController.EventType>();
+            DialogManager.Instance.onDialogEvent += (dialog, etype) => heard.Add(etype);
             Click("DialogAwardItem(Clone)/ButtonUse");
+            Assert.Equal(DialogController.EventType.OnDestroy, heard.Last());
             Assert.Equal("1010001", GameTheme.instance.GetAppliedID(ThemeConfigType.Backdrop));
             Assert.Same(Asset<Sprite>(1010001, "Backdrop/desk.jpg"), GameObject.Find("Background").GetComponent<SpriteRenderer>().sprite);
             Assert.Empty(EngineLoop.Exceptions);
