@@ -399,7 +399,7 @@ public class DialogDailyChallengeController : DialogController
 			DayItem dayItem = GetDayItem(day);
 			DayItem bestCandidate = null;
 			if (dayItem.state == DayItem.State.AVAILABLE) {
-				dayItem.selected = true;
+				SelectDayItem (dayItem.gameObject);
 				bestCandidate = dayItem;
 			} else {
 				bool keepSearch = true;

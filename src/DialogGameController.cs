@@ -87,9 +87,9 @@ public class DialogGameController : DialogController
 		// Chooses the header from the Java class name of the loaded GameMenu ad; "gms" shares the
 		// fb header.
 		if (!adManager.IsAdRemoved() && !adManager.IsAdEvaded() && adManager.IsAdLoaded(AdManager.AdEntry.GameMenu)) {
-			AndroidJavaClass plugin = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject activity = plugin.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaObject adObj = activity.Call<AndroidJavaObject>("getAdObject", AdManager.GetInstance().GetAdVmid(AdManager.AdEntry.GameMenu));
+			using AndroidJavaClass plugin = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			using AndroidJavaObject activity = plugin.GetStatic<AndroidJavaObject>("currentActivity");
+			using AndroidJavaObject adObj = activity.Call<AndroidJavaObject>("getAdObject", AdManager.GetInstance().GetAdVmid(AdManager.AdEntry.GameMenu));
 			print("adobj is null = " + (adObj == null));
 			if (adObj != null) {
 				string className = adObj.Call<AndroidJavaObject>("getClass").Call<string>("getCanonicalName");
@@ -391,7 +391,7 @@ public class DialogGameController : DialogController
 	}
 
 	private void OnClickCloseAd() {
-		headerType = HEADER_TYPE_NO_AD;
+		mHeaderType = HEADER_TYPE_NO_AD;
 		UpdateHeader();
 	}
 }

@@ -366,7 +366,7 @@ public class DialogGameResultController : DialogController
         if ((showCount == 0 && hourInstalled >= 8)
             || (showCount == 1 && hourInstalled >= 48))
         {
-            ShowRatingDialog(hourInstalled);
+            ShowRatingDialog(hourInstalled + lastShow);
         }
         else
         {

@@ -142,7 +142,7 @@ public  class CardHistorySaver
         if (File.Exists(path))
         {
             BinaryFormatter binFormatter = new BinaryFormatter();
-            FileStream fileStream = File.Open(path, FileMode.Open);
+            using FileStream fileStream = File.Open(path, FileMode.Open);
             curData = (GameDataBase)binFormatter.Deserialize(fileStream);
             Debug.Log("data:" + curData);
             fileStream.Close();

@@ -550,7 +550,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         {
             usingStickMovePath.SetActive(false);
             Destroy(usingStickMovePath);
-            usingMagicStick = null;
+            usingStickMovePath = null;
         }
         // Returns effects whose delayed recycle coroutines Clear is about to stop.
         foreach (var record in schedulingRecycle)

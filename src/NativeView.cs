@@ -80,9 +80,9 @@ public class NativeView : MonoBehaviour
        }
        void OnDestroy()
        {
-              if (Application.platform == RuntimePlatform.Android)
+              // As in OnEnable and OnDisable, the bridge may not exist yet.
+              if (Application.platform == RuntimePlatform.Android && bridgeToNative != null)
               {
-                     // Unlike OnEnable and OnDisable, this call has no null check on the bridge.
                      bridgeToNative.Call("destroyByUnity");
               }
        }

@@ -81,7 +81,7 @@ public class ResConfig
     /// </summary>
     public static void RefreshModuleIds()
     {
-        var jo = new AndroidJavaClass("com.jalmedex.card.store.InnerStoreConstants");
+        using var jo = new AndroidJavaClass("com.jalmedex.card.store.InnerStoreConstants");
 
         int themeType = jo.GetStatic<int>("STORE_TYPE_THEME");
         int backdropType=jo.GetStatic<int>("STORE_TYPE_BACKGOUND");

@@ -28,7 +28,7 @@ namespace Notification {
         public void Unregister(string eventKey, OnReceive callback) {
             OnReceive listener;
             if(notificationListeners.TryGetValue(eventKey, out listener)) {
-                if(listener.GetInvocationList().Length > 1) {
+                if(listener.GetInvocationList().Length > 1 || listener != callback) {
                     listener -= callback;
                     notificationListeners[eventKey] = listener;
                 } else {
