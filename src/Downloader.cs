@@ -119,11 +119,16 @@ public class WWWExecutor : MonoBehaviour {
             WWW www = new WWW(task.url);
             taskDic.Add(task, www);
             yield return www;
-            Debug.Log("www.isDone = " + www.isDone + " bytes length= " + www.bytes.Length + " error = " + www.error);
-            if (www.isDone) {
-                task.OnTaskComplete(www);
+            // A cancelled task's loader was already disposed and removed by CancelTask; only its
+            // slot is given back.
+            if (!task.isCancelled) {
+                Debug.Log("www.isDone = " + www.isDone + " bytes length= " + www.bytes.Length + " error = " + www.error);
+                if (www.isDone) {
+                    task.OnTaskComplete(www);
+                }
+                taskDic.Remove(task);
+                www.Dispose();
             }
-            taskDic.Remove(task);
             currentCount = GetCurrentCount(task.tag);
             SetCurrentCount(task.tag, currentCount - 1);
             // Each finished task frees one slot. Cancelled queued tasks are dropped until one live

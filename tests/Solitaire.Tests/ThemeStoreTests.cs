@@ -103,6 +103,22 @@ public class ThemeStoreTests : IDisposable
     }
 
     [Fact]
+    public void ACancelledDownloadAppliesNothing()
+    {
+        TestWorld.Launch(1000);
+        OpenPicker();
+
+        PointerInput.Click(Cell<ThemeItem>(c => c.bean, 2001001).button.gameObject);
+        TestWorld.RunFrames(1);
+        Click("DialogDownloadProgress(Clone)/ButtonCancel");
+        TestWorld.RunFrames(60);
+
+        Assert.DoesNotContain(Dialogs(), d => d is DialogDownloadProgressController);
+        Assert.Equal("1000000", GameTheme.instance.GetAppliedID(ThemeConfigType.MainTheme));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void BuyingWithTooFewCoinsOpensTheCoinsDialog()
     {
         TestWorld.Launch(300);
