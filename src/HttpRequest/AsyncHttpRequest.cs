@@ -57,11 +57,10 @@ namespace HttpRequest
 			if (mRequestBody != null && mRequestBody.Length > 0) {
 				//需要传送的数据不为空
 				try {
-					// If this throws, no result is ever set, and the request stays in the handler
-					// without its callbacks running.
 					mRequest.BeginGetRequestStream(OnGetRequestStream, mRequest);
 				} catch (Exception e) {
 					Log("Got an exception :" + e.Message);
+					mResult = new RequestResult(string.Empty, -1);
 				}
 			} else {
 				AsyncGetResponse(mRequest);
@@ -94,10 +93,16 @@ namespace HttpRequest
 		private void OnGetRequestStream(IAsyncResult result)
 		{
 			HttpWebRequest request = (HttpWebRequest)result.AsyncState;
-			using (Stream stream = request.EndGetRequestStream(result)) {
-				stream.Write(mRequestBody, 0, mRequestBody.Length);
+			try {
+				using (Stream stream = request.EndGetRequestStream(result)) {
+					stream.Write(mRequestBody, 0, mRequestBody.Length);
+				}
+				AsyncGetResponse(request);
+			} catch (Exception e) {
+				// A failed connect or write ends the request with status -1, as a failed response does.
+				Log("Got an exception :" + e.Message);
+				mResult = new RequestResult(string.Empty, -1);
 			}
-			AsyncGetResponse(request);
 		}
 
 		public class RequestState
@@ -158,6 +163,10 @@ namespace HttpRequest
 					mResult = new RequestResult(string.Empty, -1);
 				}
 				Log(log);
+			} catch (Exception e) {
+				// Any other failure, e.g. the connection dropping while the body is read.
+				Log(request.RequestUri + "\n" + e.Message);
+				mResult = new RequestResult(string.Empty, -1);
 			} finally {
 				// The response is closed on every path so the connection is released.
 				if (response != null) {
@@ -272,8 +281,8 @@ namespace HttpRequest
 				if (headers != null && headers.Count != 0) {
 					foreach (var h in headers) {
 						// Content type must go through the property, since HttpWebRequest does not
-						// allow setting it through Headers; the key match is case-sensitive.
-						if ("Content-type".Equals(h.Key)) {
+						// allow setting it through Headers; the key match ignores case.
+						if ("Content-type".Equals(h.Key, StringComparison.OrdinalIgnoreCase)) {
 							request.ContentType = h.Value;
 						} else {
 							request.Headers[h.Key] = h.Value;
