@@ -97,7 +97,7 @@ public class ResApiService{
     private bool IsRequestSuccess(string result)
     {
         var root = JSON.Parse(result);
-        if( !string.IsNullOrEmpty(root[RESULT_KEY_STATE]) ){
+        if( !root[RESULT_KEY_STATE].IsNull ){
             return "SUCCESS".Equals( (string) root[RESULT_KEY_STATE][RESULT_KEY_CODE] );
         }
         return root[RESULT_KEY_CODE].IsNull || root[RESULT_KEY_CODE].AsInt ==  0;

@@ -141,8 +141,7 @@ public class ResCenter : MonoBehaviour
 
     private void RequestThemeSummary(string moduleId, string tag, Action<ResSummary> action, Action retryClick, Action cancel)
     {
-        // On failure nothing is cached and neither the action nor retryClick nor cancel is
-        // invoked, so the caller gets no callback.
+        // On failure nothing is cached and cancel is invoked, so the caller can stop waiting.
         mService.GetModuleData(moduleId, (summary, isSuccess) =>
         {
             if (isSuccess)
@@ -158,6 +157,10 @@ public class ResCenter : MonoBehaviour
             else
             {
                 //暂不用加载提示
+                if (cancel != null)
+                {
+                    cancel();
+                }
             }
         });
     }

@@ -271,12 +271,15 @@ public class ThemeStore : MonoBehaviour
     }
 
     /// <summary>
-    /// Removes every callback registered for this type, not just the one passed in.
+    /// Removes only the callback passed in; the type's entry goes once no callback is left.
     /// </summary>
     public void UnregisterRefreshCallback (ThemeConfigType type, OnRefreshComplete callback)
     {
         if (refreshCallbackDic.ContainsKey (type)) {
-            refreshCallbackDic.Remove (type);
+            refreshCallbackDic [type] -= callback;
+            if (refreshCallbackDic [type] == null) {
+                refreshCallbackDic.Remove (type);
+            }
         }
     }
 
@@ -304,16 +307,14 @@ public class ThemeStore : MonoBehaviour
             } else if (x.winCount < 0 && y.winCount > 0) {
                 return 1;
             } else if (x.winCount > 0 && y.winCount > 0) {
-                // Never returns 0, even for equal counts, so items with the same win count have no
-                // defined order among themselves.
-                return (x.winCount < y.winCount) ? -1 : 1;
+                return x.winCount.CompareTo (y.winCount);
             } else {
                 if (x.weight == 0 && y.weight != 0) {
                     return -1;
                 } else if (x.weight != 0 && y.weight == 0) {
                     return 1;
                 } else if (x.weight > 0 && y.weight > 0) {
-                    return (x.weight < y.weight) ? -1 : 1;
+                    return x.weight.CompareTo (y.weight);
                 } else if (x.weight > 0 && y.weight < 0) {
                     return -1;
                 } else if (x.weight < 0 && y.weight > 0) {
