@@ -95,9 +95,9 @@ public class GameTheme : Observable
     /// <param name="value"></param>
     public void ChangeConfig(ThemeConfigType type, string value)
     {
-        // Every change except a backdrop turns the common-theme mode off, a default backdrop
-        // included, since it recurses into MainTheme.
-        isCommonTheme = type == ThemeConfigType.Backdrop;
+        // A backdrop turns the common-theme mode on and a main theme turns it off, a default
+        // backdrop included, since it recurses into MainTheme; card face and back keep it.
+        isCommonTheme = type == ThemeConfigType.Backdrop || (isCommonTheme && type != ThemeConfigType.MainTheme);
 
         switch (type)
         {
@@ -214,7 +214,7 @@ public class GameTheme : Observable
 
         public abstract void ApplyConfig();
 
-        public virtual void Destory()
+        public virtual void OnDestroy()
         {
             GameTheme.instance.DeleteObserver(this);
         }

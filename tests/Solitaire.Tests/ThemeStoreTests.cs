@@ -119,6 +119,17 @@ public class ThemeStoreTests : IDisposable
     }
 
     [Fact]
+    public void ADestroyedThemedObjectNoLongerHearsThemeChanges()
+    {
+        TestWorld.Launch();
+        int observers = GameTheme.instance.GetObserversCount();
+        UnityEngine.Object.Destroy(GameObject.Find("Background"));
+        TestWorld.RunFrames(1);
+        Assert.Equal(observers - 1, GameTheme.instance.GetObserversCount());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void BuyingWithTooFewCoinsOpensTheCoinsDialog()
     {
         TestWorld.Launch(300);
