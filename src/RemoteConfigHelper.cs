@@ -306,7 +306,6 @@ public class RemoteConfigHelper : MonoBehaviour
             if (string.IsNullOrEmpty(www.error))
             {
                 Debug.Log("finish Download file:" + urls[i]);
-                int[] filesArray = rets.ToArray();
                 int filesCount = fileNames.Length;
                 WriteFileAsync(GetFilesPersistentPath(configName, fileNames[i]), data, delegate()
                 {
@@ -316,7 +315,8 @@ public class RemoteConfigHelper : MonoBehaviour
                         Debug.Log("counter = " + counter + " files count = " + filesCount);
                         if (counter == filesCount)
                         {
-                            onFinish(filesArray);
+                            // Read when the last file is done, so later failures are included.
+                            onFinish(rets.ToArray());
                         }
                     });
                 });
@@ -332,6 +332,7 @@ public class RemoteConfigHelper : MonoBehaviour
                     onFinish(rets.ToArray());
                 }
             }
+            www.Dispose();
         }
     }
 

@@ -165,6 +165,20 @@ public class ActivityTests : IDisposable
     }
 
     [Fact]
+    public void AFileFailingWhileAnEarlierOneIsStillWrittenIsReportedAsFailed()
+    {
+        string dir = TestWorld.Fresh();
+        Start("");
+        string large = Path.Combine(dir, "large.bin");
+        File.WriteAllBytes(large, new byte[64 << 20]);
+        int[] failed = null;
+        RemoteConfigHelper.Instance.DownloadFilesAsync(Activity.CONFIG_NAME, new[] { "large.bin", "absent.bin" },
+            new[] { "file://" + large, "file://" + Path.Combine(dir, "absent.bin") }, files => failed = files);
+        TestWorld.RunUntil(() => failed != null);
+        Assert.Equal(new[] { 1 }, failed);
+    }
+
+    [Fact]
     public void OutsideItsWindowTheActivityShowsNothing()
     {
         TestWorld.Fresh();
