@@ -91,9 +91,18 @@ public class AssetBundleUtils
                     //已经下载完成，记录下来
                     var obj = Prefs.Instance.GetJson(KEY_DOWNLOADED_ASSET);
                     JSONArray jsonArray = obj[JSON_KEY_ASSET_ARRAY].AsArray;
-                    // Ids are appended without a duplicate check; GetDownloadedAssetArr later
-                    // removes entries that are no longer valid.
-                    jsonArray.Add(bean.id + "");
+                    // An id already listed, e.g. downloaded again after a version update, is not
+                    // added twice; GetDownloadedAssetArr later removes entries that are no longer
+                    // valid.
+                    bool listed = false;
+                    for (int i = 0; i < jsonArray.Count; i++)
+                    {
+                        listed |= jsonArray[i].Value == bean.id + "";
+                    }
+                    if (!listed)
+                    {
+                        jsonArray.Add(bean.id + "");
+                    }
                     Prefs.Instance.SetJson(KEY_DOWNLOADED_ASSET, obj);
                     Prefs.Instance.Save();
 

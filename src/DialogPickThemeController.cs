@@ -99,6 +99,7 @@ public class DialogPickThemeController : DialogController
         List<ScrollPicker.ScrollPickItem> themes = new List<ScrollPicker.ScrollPickItem>();
 
 		itemsAll.Clear();
+		selectedIndex = noneSelectedIndex;
 
 		int index = 0;
 		for(int i = 0; i < loadedBackdropBeans.Count; i++)
@@ -300,7 +301,7 @@ public class DialogPickThemeController : DialogController
 		int ownedAmount = OwnedItems.GetInstance().GetOwnedCount(item.id);
 		itemScript.owned = ownedAmount > 0;
 
-		bool isCurrent = (item.id == currentConfigID) && !GameTheme.instance.IsUseCommonTheme();
+		bool isCurrent = (item.id == currentConfigID || item.id - ResConfig.THEME_VERSION_DIS == currentConfigID) && !GameTheme.instance.IsUseCommonTheme();
 		if (isCurrent)
 		{
 			itemScript.toggle.isOn = true;

@@ -127,13 +127,15 @@ public class ScrollPicker : ScrollRect
                      foreach (var child in childrenContainers)
                      {
                             RectTransform rt = child.GetComponent<RectTransform>();
+                            // The size is read once, before the anchors and offsets below change it.
+                            float width = rt.rect.width, height = rt.rect.height;
                             // Anchors each item at its center as a fraction of the content width,
                             // with a fixed size around that anchor, so items keep their place if
                             // the content rect resizes.
-                            rt.anchorMax = rt.anchorMin = new Vector2((nextX + rt.rect.width * 0.5f) / content.rect.width, 0.5f);
-                            rt.offsetMin = new Vector2(-rt.rect.width * 0.5f, -rt.rect.height * 0.5f);
-                            rt.offsetMax = new Vector2(rt.rect.width * 0.5f, rt.rect.height * 0.5f);
-                            nextX += rt.rect.width;
+                            rt.anchorMax = rt.anchorMin = new Vector2((nextX + width * 0.5f) / content.rect.width, 0.5f);
+                            rt.offsetMin = new Vector2(-width * 0.5f, -height * 0.5f);
+                            rt.offsetMax = new Vector2(width * 0.5f, height * 0.5f);
+                            nextX += width;
                      }
               }
        }

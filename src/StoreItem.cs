@@ -162,7 +162,7 @@ public class StoreItem : MonoBehaviour, Observer {
         if(o is ThemeThumbLoader) {
             int id = (int)arg;
             if (bean.id == id) {
-                ThemeThumbLoader.instance.GetThumbTexture(bean, itemType, OnThumbnailCreated);
+                loadTask = ThemeThumbLoader.instance.GetThumbTexture(bean, itemType, OnThumbnailCreated);
             }
         }
     }
@@ -183,6 +183,9 @@ public class StoreItem : MonoBehaviour, Observer {
     void OnThumbnailCreated(Texture2D tex, bool needDestroy) {
         defaultPreview.SetActive(false);
         preview.gameObject.SetActive(true);
+        if (this.needDestroy) {
+            GameObject.Destroy(preview.texture);
+        }
         preview.texture = tex;
         this.needDestroy = needDestroy;
         _previewLoaded = true;

@@ -168,10 +168,13 @@ public class StoreResourceDialog : DialogController {
         panelNoConnection.SetActive(false);
         List<ThemeBean> hotDataList = GetResourceData().hotList;
         string msg = "itemType = " + itemType + "UpdatePanelHot ";
-        foreach (ThemeBean hotBean in hotDataList)
+        if (hotDataList != null)
         {
-            msg += "\n id = " + hotBean.id;
+            foreach (ThemeBean hotBean in hotDataList)
+            {
+                msg += "\n id = " + hotBean.id;
 
+            }
         }
         Debug.Log(msg);
         // Hot and new sections and their tags are hidden when the list yields no cells.

@@ -94,9 +94,7 @@ public class ThemeItem : ScrollPickItem ,Observer{
 
     private void OnDestroy() {
         ThemeThumbLoader.instance.DeleteObserver(this);
-        if (bean.price > 0) {
-            Prefs.Instance.RemoveOnValueChangeListener("coin", OnOwnedCoinsChange);
-        }
+        Prefs.Instance.RemoveOnValueChangeListener("coin", OnOwnedCoinsChange);
         if (needDestroy) {
             // Only textures the thumbnail loader marked as needing destruction are released here.
             Destroy(preview.texture);
@@ -135,6 +133,9 @@ public class ThemeItem : ScrollPickItem ,Observer{
 
     public void OnThumbnailCreated(Texture2D tex, bool needDestroy) {
         defaultPreview.SetActive(false);
+        if (this.needDestroy) {
+            Destroy(preview.texture);
+        }
         this.needDestroy = needDestroy;
         preview.gameObject.SetActive(true);
         preview.texture = tex;
