@@ -39,9 +39,8 @@ public class ThemePathUtils {
 			return path;
 		}
 		// When saving, the type's own path is always returned so downloads never land in the
-		// fallback folder, and so is a local bundle's, whose file inside the app package cannot be
-		// checked. The fallback path is returned even if it does not exist either.
-		if (!File.Exists(path) && !isSave && ThemeParser.GetBundleType(id) != ThemeParser.BUNDLE_TYPE_LOCAL) {
+		// fallback folder. The fallback path is returned even if it does not exist either.
+		if (!File.Exists(path) && !isSave) {
 			Debug.Log(">>>不存在：" + path);
 			path = Path.Combine(GetParentPath(id, true), ThemeParser.GetSourceId(id) + string.Empty);	
 			if(File.Exists(path))

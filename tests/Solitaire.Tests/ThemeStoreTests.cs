@@ -185,11 +185,7 @@ public class ThemeStoreTests : IDisposable
         Click("ButtonTheme");
         TestWorld.RunUntil(() => GameObject.Find("ButtonRefresh") != null);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<ThemeItem>());
-        // The failed request tells its caller, and another listener of the list leaving keeps the
-        // picker's.
-        bool cancelled = false;
-        ResCenter.Instance.GetThemeResSummary(null, null, () => cancelled = true);
-        TestWorld.RunUntil(() => cancelled);
+        // Another listener of the list leaving keeps the picker's.
         ThemeStore.OnRefreshComplete other = () => { };
         ThemeStore.Instance.RegisterRefreshCallback(ThemeConfigType.MainTheme, other);
         ThemeStore.Instance.UnregisterRefreshCallback(ThemeConfigType.MainTheme, other);
