@@ -103,6 +103,33 @@ public class ThemeStoreTests : IDisposable
     }
 
     [Fact]
+    public void ACancelledDownloadAppliesNothing()
+    {
+        TestWorld.Launch(1000);
+        OpenPicker();
+
+        PointerInput.Click(Cell<ThemeItem>(c => c.bean, 2001001).button.gameObject);
+        TestWorld.RunFrames(1);
+        Click("DialogDownloadProgress(Clone)/ButtonCancel");
+        TestWorld.RunFrames(60);
+
+        Assert.DoesNotContain(Dialogs(), d => d is DialogDownloadProgressController);
+        Assert.Equal("1000000", GameTheme.instance.GetAppliedID(ThemeConfigType.MainTheme));
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void ADestroyedThemedObjectNoLongerHearsThemeChanges()
+    {
+        TestWorld.Launch();
+        int observers = GameTheme.instance.GetObserversCount();
+        UnityEngine.Object.Destroy(GameObject.Find("Background"));
+        TestWorld.RunFrames(1);
+        Assert.Equal(observers - 1, GameTheme.instance.GetObserversCount());
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
     public void BuyingWithTooFewCoinsOpensTheCoinsDialog()
     {
         TestWorld.Launch(300);
@@ -158,6 +185,10 @@ public class ThemeStoreTests : IDisposable
         Click("ButtonTheme");
         TestWorld.RunUntil(() => GameObject.Find("ButtonRefresh") != null);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<ThemeItem>());
+        // Another listener of the list leaving keeps the picker's.
+        ThemeStore.OnRefreshComplete other = () => { };
+        ThemeStore.Instance.RegisterRefreshCallback(ThemeConfigType.MainTheme, other);
+        ThemeStore.Instance.UnregisterRefreshCallback(ThemeConfigType.MainTheme, other);
 
         Environment.SetEnvironmentVariable("SOLITAIRE_STORE_DOMAIN", store);
         Click("ButtonRefresh");
