@@ -29,7 +29,7 @@ namespace AndroidHost
         }
 
         /// <summary>
-        /// FETCH FROM THE SERVER: GET HostSettings.remoteConfigUrl + name + ".json" with HttpClient
+        /// GET HostSettings.remoteConfigUrl + name + ".json" with HttpClient
         /// (env SOLITAIRE_CONFIG_URL overrides the settings' address). It waits for the
         /// answer, so the reply keeps its frame order. Returns null on any failure.
         /// </summary>
