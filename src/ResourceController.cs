@@ -92,7 +92,7 @@ public class ResourceController
     private void OnCoinsNotEnough()
     {
         DialogCoinsController.Show();
-		AppUtils.Upload101WithEntrance ("solitaire_coin", string.Empty,"2");
+		AppUtils.Upload101WithEntrance ("solitaire_coin", string.Empty,StatCode.ENTRANCE_COIN_SHOW_LACK);
     }
 
     private void NotifyCallback()
