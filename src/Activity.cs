@@ -228,8 +228,6 @@ public class Activity
     public static GameObject LoadGameObject(string assetName)
     {
         AssetBundle ab = AssetBundleUtils.LoadFromLocalFile(RemoteConfigHelper.GetFilesPersistentPath(CONFIG_NAME, fileNames[0]));
-        GameObject ret = ab.LoadAsset<GameObject>(assetName);
-
-        return ret;
+        return ab.LoadAsset<GameObject>(assetName);
     }
 }

@@ -142,9 +142,7 @@ public class CardController : MonoBehaviour
         ActionRunRotateBy rotateBy3 = new ActionRunRotateBy(this, spriteRenderer.transform, angle, dt * 0.5f);
 
         // sequence action
-        ActionRunSequence sequence = new ActionRunSequence(this, rotateBy1, callFunc2, rotateBy3);
-
-        return sequence;
+        return new ActionRunSequence(this, rotateBy1, callFunc2, rotateBy3);
     }
 
     /// <summary>

@@ -374,8 +374,7 @@ public class Prefs
     public JSONObject GetJson(string key)
     {
         string data = PlayerPrefs.GetString(key, "{}");
-        JSONObject playersJson = JSON.Parse(data).AsObject;
-        return playersJson;
+        return JSON.Parse(data).AsObject;
     }
 
     /// <summary>
