@@ -52,9 +52,9 @@ public abstract class BasicGameData : IBasicGameData
 	public CardPosition GetCardPositionById(int id)
 	{
 		for (int iContainer = 0; iContainer < cards.Length; iContainer++) {
-			List<CardModel>[] containers = cards[iContainer];
-			for (int iCol = 0; iCol < containers.Length; iCol++) {
-				List<CardModel> col = containers[iCol];
+			List<CardModel>[] columns = cards[iContainer];
+			for (int iCol = 0; iCol < columns.Length; iCol++) {
+				List<CardModel> col = columns[iCol];
 				for (int iRow = 0; iRow < col.Count; iRow++) {
 					if (id == col[iRow].id) {
 						return new CardPosition((ContainerType)iContainer, iCol, iRow);
