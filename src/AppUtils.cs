@@ -316,8 +316,8 @@ public class AppUtils
             AndroidJavaClass cls = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject activity = cls.GetStatic<AndroidJavaObject>("currentActivity");
 
-            AndroidJavaClass clsUAC = new AndroidJavaClass("com.jalmedex.card.outside.AbtestSdk");
-            return clsUAC.CallStatic<int>("getBotBannerConfig", activity);
+            AndroidJavaClass clsAbtest = new AndroidJavaClass("com.jalmedex.card.outside.AbtestSdk");
+            return clsAbtest.CallStatic<int>("getBotBannerConfig", activity);
         }
     }
 
@@ -413,8 +413,8 @@ public class AppUtils
             AndroidJavaClass cls = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject activity = cls.GetStatic<AndroidJavaObject>("currentActivity");
 
-            AndroidJavaClass clsUAC = new AndroidJavaClass("com.jalmedex.card.outside.AbtestSdk");
-            string items = clsUAC.CallStatic<string>("getWinnableBackdrops", activity);
+            AndroidJavaClass clsAbtest = new AndroidJavaClass("com.jalmedex.card.outside.AbtestSdk");
+            string items = clsAbtest.CallStatic<string>("getWinnableBackdrops", activity);
 
             if (null != items)
             {
@@ -484,8 +484,8 @@ public class AppUtils
             AndroidJavaClass cls = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject activity = cls.GetStatic<AndroidJavaObject>("currentActivity");
 
-            AndroidJavaClass clsUAC = new AndroidJavaClass("com.jalmedex.card.outside.AbtestSdk");
-            return clsUAC.CallStatic<bool>("getAutoCollectInterstitialSwitch", activity);
+            AndroidJavaClass clsAbtest = new AndroidJavaClass("com.jalmedex.card.outside.AbtestSdk");
+            return clsAbtest.CallStatic<bool>("getAutoCollectInterstitialSwitch", activity);
         }
     }
 
@@ -496,8 +496,8 @@ public class AppUtils
             AndroidJavaClass cls = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject activity = cls.GetStatic<AndroidJavaObject>("currentActivity");
 
-            AndroidJavaClass clsUAC = new AndroidJavaClass("com.jalmedex.card.outside.AbtestSdk");
-            return clsUAC.CallStatic<bool>("getGiftboxSwitch", activity);
+            AndroidJavaClass clsAbtest = new AndroidJavaClass("com.jalmedex.card.outside.AbtestSdk");
+            return clsAbtest.CallStatic<bool>("getGiftboxSwitch", activity);
         }
     }
 
