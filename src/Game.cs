@@ -493,7 +493,7 @@ public class Game : MonoBehaviour
 		isOneKeyWinCheating = false;
 		// 16777215 is the sentinel for unlimited sticks: UseMagicStick never decrements it and the
 		// wing box isn't shown while the count is at this value.
-		magicStickCount = Prefs.Instance.GetInt("vip") > 0 ? 16777215 : 1;
+		magicStickCount = Prefs.Instance.GetInt("vip") > 0 ? DialogUseMagicController.INFINITE_STICK_COUNT : 1;
 		mHasUsedMagicStick = false;
 		// One video-earned stick is allowed per game unless ads are evaded.
 		magicStickVideo = AdManager.GetInstance().IsAdEvaded() ? 0 : 1;
@@ -574,7 +574,7 @@ public class Game : MonoBehaviour
 		buttonAutoCollect.gameObject.SetActive(false);
 		gameView.Clear(needClear);
 		scoringMethod = newScoringMethod;
-		magicStickCount = Prefs.Instance.GetInt("vip") > 0 ? 16777215 : 1;
+		magicStickCount = Prefs.Instance.GetInt("vip") > 0 ? DialogUseMagicController.INFINITE_STICK_COUNT : 1;
 		isOneKeyWinCheating = false;
 		mHasUsedMagicStick = false;
 		magicStickVideo = AdManager.GetInstance().IsAdEvaded() ? 0 : 1;
@@ -668,7 +668,7 @@ public class Game : MonoBehaviour
 			// Normal mode discards the saved progress on restart; daily challenge keeps the view
 			// state as it was.
 			gameView.Clear(mode == Mode.Normal);
-			magicStickCount = Prefs.Instance.GetInt("vip") > 0 ? 16777215 : 1;
+			magicStickCount = Prefs.Instance.GetInt("vip") > 0 ? DialogUseMagicController.INFINITE_STICK_COUNT : 1;
 			isOneKeyWinCheating = false;
 			mHasUsedMagicStick = false;
 			magicStickVideo = AdManager.GetInstance().IsAdEvaded() ? 0 : 1;
@@ -806,7 +806,7 @@ public class Game : MonoBehaviour
 	{
 		gameView.CancelAutoHint();
 		mHasUsedMagicStick = true;
-		if (magicStickCount != 16777215)
+		if (magicStickCount != DialogUseMagicController.INFINITE_STICK_COUNT)
 		{
 			--magicStickCount;
 		}
@@ -1454,7 +1454,7 @@ public class Game : MonoBehaviour
 		if (gameView.currentState == GameView.State.Running &&
 			Mathf.FloorToInt(timer.elapsedTime) == 120 &&
 			!AdManager.GetInstance().IsAdEvaded() &&
-			magicStickCount < 16777215)
+			magicStickCount < DialogUseMagicController.INFINITE_STICK_COUNT)
 		{
 			ShowWingBox();
 		}
