@@ -1895,9 +1895,9 @@ public class Game : MonoBehaviour
 		float screenRatio = (float)Screen.width / (float)Screen.height;
 		float originalSize = Camera.main.orthographicSize;
 		// Pixels per world unit, taken from the design height of 1920 and the scene's camera size.
-		float pixelsPerUnit = 1920f / originalSize / 2f;
+		float pixelsPerUnit = designedHeightPixels / originalSize / 2f;
 		// Change size to correct ratio.
-		Camera.main.orthographicSize = 1080f / screenRatio / pixelsPerUnit / 2f;
+		Camera.main.orthographicSize = designedWidthPixels / screenRatio / pixelsPerUnit / 2f;
 
 		float sizeDelta = Camera.main.orthographicSize - originalSize;
 		Vector3 cameraPosition = Camera.main.transform.position;
