@@ -1297,7 +1297,7 @@ public class Game : MonoBehaviour
 		}
 
 		// The score is captured before RunningEnd stops the timer and uploads results.
-		int s = SummarizeScore();
+		int finalScore = SummarizeScore();
 
 		ChangeState(State.RunningEnd);
 
@@ -1309,11 +1309,11 @@ public class Game : MonoBehaviour
 			case Mode.Normal:
 				Prefs.Instance.SetBool("game_is_end", true);
 
-				mIsNewBest = DialogGameResultController.IsNewBest(scoringMethod, s);
+				mIsNewBest = DialogGameResultController.IsNewBest(scoringMethod, finalScore);
 				Prefs.Instance.SetInt("win_count", Prefs.Instance.GetInt("win_count") + 1);
 				if (mIsNewBest)
 				{
-					Prefs.Instance.SetInt(Prefs.GetBestScoreKey(scoringMethod), s);
+					Prefs.Instance.SetInt(Prefs.GetBestScoreKey(scoringMethod), finalScore);
 				}
 
 				if (scoringMethod == ScoringMethod.VEGAS_CUMULATIVE)
@@ -1347,22 +1347,22 @@ public class Game : MonoBehaviour
 				AppUtils.UACTrackEvent("solitaire_game_win", 3);
 				break;
 			case Mode.DailyChallenge:
-				mIsNewBest = DialogGameResultController.IsNewBest(scoringMethod, s);
+				mIsNewBest = DialogGameResultController.IsNewBest(scoringMethod, finalScore);
 				if (mIsNewBest)
 				{
-					Prefs.Instance.SetInt(Prefs.GetBestScoreKey(scoringMethod), s);
+					Prefs.Instance.SetInt(Prefs.GetBestScoreKey(scoringMethod), finalScore);
 				}
 				Prefs.Instance.SetInt("win_count", Prefs.Instance.GetInt("win_count") + 1);
 
-				var bxxWinnableItems = ThemeLocalConfigReader.GetItemsReachWinCount();
-				if (bxxWinnableItems.Length > 0)
+				var dailyWinnableItems = ThemeLocalConfigReader.GetItemsReachWinCount();
+				if (dailyWinnableItems.Length > 0)
 				{
-					_redeemBean = ThemeParser.GetBean(bxxWinnableItems[0].id);
+					_redeemBean = ThemeParser.GetBean(dailyWinnableItems[0].id);
 					Prefs.Instance.SetInt("unseen_new_backdrop_count", Prefs.Instance.GetInt("unseen_new_backdrop_count") + 1);
-					OwnedItems.GetInstance().SetOwnedCount(bxxWinnableItems[0].id, 1);
+					OwnedItems.GetInstance().SetOwnedCount(dailyWinnableItems[0].id, 1);
 					OwnedItems.GetInstance().OutputToPrefs();
 
-					AppUtils.Upload101("solitaire_background_unlock", "", "2", bxxWinnableItems[0].tab);
+					AppUtils.Upload101("solitaire_background_unlock", "", "2", dailyWinnableItems[0].tab);
 				}
 				Prefs.Instance.Save();
 
@@ -1911,9 +1911,9 @@ public class Game : MonoBehaviour
 		switch (m.what)
 		{
 			case 4402:
-				var obj = JSON.Parse(m.extra);
+				var versionInfo = JSON.Parse(m.extra);
 				int nativeVersionNumber = m.arg1;
-				int latestVersionNumber = obj["version_number"].AsInt;
+				int latestVersionNumber = versionInfo["version_number"].AsInt;
 				// The update dialog shows only when the host reports a version number higher than
 				// the installed one.
 				if (latestVersionNumber > nativeVersionNumber)
@@ -1921,11 +1921,11 @@ public class Game : MonoBehaviour
 					GameObject prefab = DialogManager.Instance.LoadDialog("DialogScrollText");
 					DialogScrollTextController dialog = DialogManager.Instance.ShowDialog(prefab) as DialogScrollTextController;
 					dialog.backCancelable = false;
-					dialog.content = obj["detail"];
+					dialog.content = versionInfo["detail"];
 					dialog.leftCallback = () => dialog.Dismiss();
 					dialog.rightCallback = () =>
 					{
-						AppUtils.SendHostMessage(4403, 0, 0, obj["url"]);
+						AppUtils.SendHostMessage(4403, 0, 0, versionInfo["url"]);
 						dialog.Dismiss();
 					};
 				}
@@ -1934,8 +1934,8 @@ public class Game : MonoBehaviour
 
 					GameObject prefab = DialogManager.Instance.LoadDialog("DialogNoUpdate");
 					DialogOneButtonController dialog = DialogManager.Instance.ShowDialog(prefab) as DialogOneButtonController;
-					string latestVersionName = obj["version_name"];
-					dialog.content = string.Format("THIS IS THE LATEST VERSION.\nv{0}({1})", latestVersionName, obj["version_number"].AsInt);
+					string latestVersionName = versionInfo["version_name"];
+					dialog.content = string.Format("THIS IS THE LATEST VERSION.\nv{0}({1})", latestVersionName, versionInfo["version_number"].AsInt);
 				}
 				break;
 		}
@@ -1977,10 +1977,10 @@ public class Game : MonoBehaviour
 		}
 		Debug.Log(">>>读取存档");
 		Stack<Operation> opStack = CardHistorySaver.Instance.GetOperations();
-		List<CardModel>[][] array = CardHistorySaver.Instance.GetCards();
+		List<CardModel>[][] savedCards = CardHistorySaver.Instance.GetCards();
 		mLastInitGameData = CardHistorySaver.Instance.GetGameData();
 
-		gameView.SetHistory(opStack, array);
+		gameView.SetHistory(opStack, savedCards);
 		Debug.Log(gameView);
 		return false;
 	}
@@ -2012,15 +2012,15 @@ public class Game : MonoBehaviour
 		int time = Prefs.Instance.GetInt("ingame_time");
 		mTimer.elapsedTime = time;
 
-		int s = Prefs.Instance.GetInt("ingame_score");
-		score = s;
+		int savedScore = Prefs.Instance.GetInt("ingame_score");
+		score = savedScore;
 
-		int mCount = Prefs.Instance.GetInt("ingame_movecount");
-		moveCount = mCount;
+		int savedMoveCount = Prefs.Instance.GetInt("ingame_movecount");
+		moveCount = savedMoveCount;
 		
 		SetTimeText(time);
-		SetScoreText(s);
-		SetMoveCountText(mCount);
+		SetScoreText(savedScore);
+		SetMoveCountText(savedMoveCount);
 
 		magicStickCount = Prefs.Instance.GetInt("ingame_magiccount");
 		mHasUsedMagicStick = Prefs.Instance.GetBool("ingame_magicuse");
