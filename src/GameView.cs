@@ -1443,7 +1443,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             var row = tableau[col].Count - 1;
             if (row >= 0)
             {
-                var pos = new CardPosition((ContainerType) ContainerType.TABLEAU, col, row);
+                var pos = new CardPosition(ContainerType.TABLEAU, col, row);
                 var op  = TryGenerateConcatOperation(pos, ContainerType.FOUNDATION);
                 if (op!=null)
                 {
