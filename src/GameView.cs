@@ -240,10 +240,10 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         ObjectPool.Instance.PreloadObjects(MS_OUT_PREFAB_PATH, 1);
         // The stick object is taken, switched on and off once, and returned to the pool before any
         // stick is used.
-        GameObject obj = ObjectPool.Instance.GetObject(MS_PREFAB_PATH);
-        obj.SetActive(true);
-        obj.SetActive(false);
-        ObjectPool.Instance.RecycleObject(MS_PREFAB_PATH,obj);
+        GameObject magicStick = ObjectPool.Instance.GetObject(MS_PREFAB_PATH);
+        magicStick.SetActive(true);
+        magicStick.SetActive(false);
+        ObjectPool.Instance.RecycleObject(MS_PREFAB_PATH,magicStick);
 
     }
 
@@ -439,13 +439,13 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         return retval;
     }
 
-    private ColumnPosition GetCardBaseColPosition(GameObject obj)
+    private ColumnPosition GetCardBaseColPosition(GameObject cardBase)
     {
         var names = new string[] {"Deck", "Foundation", "Tableau"};
         // The column is parsed from the last character of the object name, so this only works for
         // single-digit columns.
-        return new ColumnPosition((ContainerType) Array.IndexOf(names, obj.transform.parent.name),
-                                  int.Parse(obj.name.Substring(obj.name.Length - 1, 1)));
+        return new ColumnPosition((ContainerType) Array.IndexOf(names, cardBase.transform.parent.name),
+                                  int.Parse(cardBase.name.Substring(cardBase.name.Length - 1, 1)));
     }
 
     public void LoadGameData(IBasicGameData data)
@@ -487,14 +487,14 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             {
                 for (var i = 0; i < col.Count; i++)
                 {
-                    var obj = ObjectPool.Instance.GetObject(CARD_PREFAB_PATH);
+                    var cardObj = ObjectPool.Instance.GetObject(CARD_PREFAB_PATH);
                    
-                    obj.SetActive(true);
+                    cardObj.SetActive(true);
                     //初始化执行
-                    obj.GetComponent<CardController>().Init(col[i]);
-                    obj.transform.parent = this.transform;
-                    obj.GetComponent<CardDraggableListener>().listenerDelegate = this;
-                    mCardObjects.Add(obj);
+                    cardObj.GetComponent<CardController>().Init(col[i]);
+                    cardObj.transform.parent = this.transform;
+                    cardObj.GetComponent<CardDraggableListener>().listenerDelegate = this;
+                    mCardObjects.Add(cardObj);
                 }
             }
         }
@@ -794,8 +794,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
                 }
                 else
                 {
-                    var tmp    = GetCardBaseColPosition(nearestOverObj);
-                    toPosition = new CardPosition(tmp.containerType, tmp.col, 0);
+                    var baseColumn = GetCardBaseColPosition(nearestOverObj);
+                    toPosition = new CardPosition(baseColumn.containerType, baseColumn.col, 0);
                 }
                 if (fromPosition == toPosition)
                 {
@@ -995,12 +995,12 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         // The model is changed for a moment so GetCardTargetWorldPosition and GetCardPositionById
         // report where the cards would land. It is restored below before returning, so nothing
         // else sees the change.
-        var list1 = this[new ColumnPosition(moveData.fromPosition)];
-        var list2 = this[new ColumnPosition(moveData.toPosition)];
-        list2.AddRange(cardList);
+        var fromCards = this[new ColumnPosition(moveData.fromPosition)];
+        var toCards = this[new ColumnPosition(moveData.toPosition)];
+        toCards.AddRange(cardList);
         // Removed from the end of the source list, which matches the cards RetrieveCardList took
         // from fromPosition.row to the top.
-        list1.RemoveRange(list1.Count - cardList.Count, cardList.Count);
+        fromCards.RemoveRange(fromCards.Count - cardList.Count, cardList.Count);
         TakeUpCards(mHintObjects);
 
         CardPosition position;
@@ -1029,8 +1029,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 
         // Restores the model. This must stay in this method and undo exactly the
         // AddRange/RemoveRange above.
-        list1.AddRange(cardList);
-        list2.RemoveRange(list2.Count - cardList.Count, cardList.Count);
+        fromCards.AddRange(cardList);
+        toCards.RemoveRange(toCards.Count - cardList.Count, cardList.Count);
     }
 
     private void AnimateHintDraw(DrawData drawData, Action doneCallback = null)
@@ -1853,14 +1853,14 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         // over, as a draw or recycle does.
         var drawObjList  = cardObjList.GetRange(cardObjList.Count - toCount, toCount);
         drawObjList.Reverse();
-        var list1        = mCards[(int) ContainerType.DECK][fromCol];
-        var list2        = mCards[(int) ContainerType.DECK][toCol];
-        var drawCardList = list1.GetRange(list1.Count - toCount, toCount);
+        var fromCards    = mCards[(int) ContainerType.DECK][fromCol];
+        var toCards      = mCards[(int) ContainerType.DECK][toCol];
+        var drawCardList = fromCards.GetRange(fromCards.Count - toCount, toCount);
         drawCardList.Reverse();
         // The model changes before any animation, so the positions computed below are the
         // destinations.
-        list2.AddRange(drawCardList);
-        list1.RemoveRange(list1.Count - toCount, toCount);
+        toCards.AddRange(drawCardList);
+        fromCards.RemoveRange(fromCards.Count - toCount, toCount);
 
         var cardCount = drawObjList.Count;
         TakeUpCards(drawObjList);
@@ -1996,11 +1996,11 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         // The moving objects are those from fromRow to the top, read before the model changes.
         var moveObjList     = cardObjList.GetRange(fromRow, cardObjList.Count - fromRow);
 
-        var list1           = mCards[fromContainerIndexInt][fromCol];
-        var list2           = mCards[toContainerIndexInt][toCol];
-        var moveCardList    = list1.GetRange(fromRow, list1.Count - fromRow);
-        list2.AddRange(moveCardList);
-        list1.RemoveRange(fromRow, list1.Count - fromRow);
+        var fromCards       = mCards[fromContainerIndexInt][fromCol];
+        var toCards         = mCards[toContainerIndexInt][toCol];
+        var moveCardList    = fromCards.GetRange(fromRow, fromCards.Count - fromRow);
+        toCards.AddRange(moveCardList);
+        fromCards.RemoveRange(fromRow, fromCards.Count - fromRow);
 
         TakeUpCards(moveObjList);
         var cardCount = moveObjList.Count;
@@ -2459,8 +2459,8 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         cardGlow.transform.SetParent(card.transform);
         cardGlow.transform.localPosition = new Vector3();
         cardGlow.transform.localRotation = new Quaternion();
-        var color        = cardGlow.GetComponent<SpriteRenderer>();
-        color.color      = new Color(color.color.r,color.color.g,color.color.b, 0f);
+        var glowRenderer = cardGlow.GetComponent<SpriteRenderer>();
+        glowRenderer.color = new Color(glowRenderer.color.r,glowRenderer.color.g,glowRenderer.color.b, 0f);
         new ActionRunAlphaChangeTo(this,
                                    new SpriteRendererAlphaAccessor(cardGlow.GetComponent<SpriteRenderer>()),
                                    1, time * .8f)
@@ -2570,13 +2570,13 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
 	/// 设置历史
 	/// </summary>
 	/// <param name="stack">Stack.</param>
-	/// <param name="card">Card.</param>
-    public void SetHistory(Stack<Operation> stack, List<CardModel>[][] card)
+	/// <param name="cards">Cards.</param>
+    public void SetHistory(Stack<Operation> stack, List<CardModel>[][] cards)
     {
         // Replaces history and card data together. ContinueGame then spawns objects from this
         // data, so it must follow this call.
         mHistoryOperations = stack;
-        mCards = card;
+        mCards = cards;
         Debug.Log(">>>设置历史："+mHistoryOperations.Count);
     }
   
