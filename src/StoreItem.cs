@@ -67,7 +67,7 @@ public class StoreItem : MonoBehaviour, Observer {
     /// </summary>
     public bool resourceLoaded {
         get {
-            if(bean.bundleType == 1) {
+            if(bean.bundleType == ThemeParser.BUNDLE_TYPE_LOCAL) {
                 // 内置的总是认为已下载
                 return true;
             } else {

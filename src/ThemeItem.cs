@@ -54,7 +54,7 @@ public class ThemeItem : ScrollPickItem ,Observer{
         get {
             // Type 1 is the built-in theme, which needs no download; every other type needs its
             // bundle file on disk, checked on each read.
-            if (bean.bundleType == 1) {
+            if (bean.bundleType == ThemeParser.BUNDLE_TYPE_LOCAL) {
                 return true;
             } else {
                 Debug.Log(">>>Is ResourceLoaded:" + File.Exists(ThemePathUtils.GetBundlePath(bean.id.ToString(), false)));
@@ -150,7 +150,7 @@ public class ThemeItem : ScrollPickItem ,Observer{
             if (resourceLoaded) {
                 // The update path also enables the button so an owned theme can be tapped to
                 // update.
-                if (!IsNewVersion(bean.id) && bean.bundleType != 1) {//bundleType为1的为系统默认主题，不会更新
+                if (!IsNewVersion(bean.id) && bean.bundleType != ThemeParser.BUNDLE_TYPE_LOCAL) {//bundleType为1的为系统默认主题，不会更新
                     _update = true;
                     labelUpdate.SetActive(true);
                     labelOwned.SetActive(false);

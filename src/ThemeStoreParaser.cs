@@ -47,7 +47,7 @@ public class ThemeStoreParaser {
                 if (tempResult != null) {
                     Debug.Log (">>>List No Null");
                     //补充表现模式下的主题不用请求接口获取数据
-                    if (ThemeParser.GetBundleType (resItem.id) == 1) {
+                    if (ThemeParser.GetBundleType (resItem.id) == ThemeParser.BUNDLE_TYPE_LOCAL) {
                         tempResult.Add (ThemeParser.GetBean (resItem.id));
                         Debug.Log (">>>Add1:" + resItem.id);
                     } else {

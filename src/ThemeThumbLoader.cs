@@ -41,7 +41,7 @@ public class ThemeThumbLoader : Observable {
 	/// Only bundle type 2 items have a remote thumbnail to fetch.
 	/// </summary>
 	public void LoadThumb(ThemeBean bean) {
-		if (bean.bundleType == 2) {
+		if (bean.bundleType == ThemeParser.BUNDLE_TYPE_NET) {
 			new DownloadThumbTask (bean).Download (OnTaskComplete);
 		}
 	}
@@ -65,7 +65,7 @@ public class ThemeThumbLoader : Observable {
     public LoadTextureTask GetThumbTexture (ThemeBean bean, ThemeConfigType configType, Action<Texture2D, bool> callback)
     {
         string path = GetThumbFilePath (configType);
-        if (bean.bundleType == 1) {
+        if (bean.bundleType == ThemeParser.BUNDLE_TYPE_LOCAL) {
             string parentPath = ThemePathUtils.GetAssetParentPath (bean.id + string.Empty);
             AssetBundle bundle = AssetBundleUtils.LoadFromLocalFile (ThemePathUtils.GetBundlePath (bean.id + string.Empty, false));
             string filePath = Path.Combine (parentPath, path + ".png");
@@ -126,7 +126,7 @@ public class ThemeThumbLoader : Observable {
     /// </summary>
     public bool CheckIfThumbHasLoad (ThemeBean bean)
     {
-        if (bean.bundleType == 1) {
+        if (bean.bundleType == ThemeParser.BUNDLE_TYPE_LOCAL) {
             return true;
         }
 
