@@ -86,7 +86,7 @@ public class AssetBundleUtils
 
                 // Only HTTP 200 counts as success; any other code is reported with that code and
                 // nothing is recorded.
-                if (responseCode == 200)
+                if (responseCode == WWWUtils.RESPONSE_CODE_SUCCESS)
                 {
                     //已经下载完成，记录下来
                     var obj = Prefs.Instance.GetJson(KEY_DOWNLOADED_ASSET);

@@ -192,7 +192,7 @@ public class DownloadTask : WWWExecutor.Task {
         Int32 responseCode = WWWUtils.GetResponseCode(loader);
         // Only a 200 response writes the file, but the completion callback runs for every response
         // code.
-        if (responseCode == 200) {
+        if (responseCode == WWWUtils.RESPONSE_CODE_SUCCESS) {
             byte[] bytes = loader.bytes;
             if (string.IsNullOrEmpty(mSavePath)) {
                 Debug.Log(loader.url + "\nError: savePath is empty");

@@ -79,7 +79,7 @@ public class ResApiService{
 
     private void HandleSimpleResult(HttpRequest.RequestResult result, Action<bool> action)
     {
-        if (result.statusCode == 200)
+        if (result.statusCode == HttpRequest.RequestResult.STATUS_SUCCESS)
         {
             action(IsRequestSuccess(result.data));
         }

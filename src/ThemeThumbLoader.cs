@@ -224,7 +224,7 @@ public class ThemeThumbLoader : Observable {
 
             // Only HTTP 200 counts as success. Both outcomes are reported, and failures include
             // the response code.
-            if (responseCode == 200) {
+            if (responseCode == WWWUtils.RESPONSE_CODE_SUCCESS) {
                 if (doneAction != null) {
                     doneAction.Invoke (bean);
                 }

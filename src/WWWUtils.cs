@@ -16,7 +16,7 @@ public class WWWUtils
 	/// </summary>
 	public static int GetResponseCode(WWW www)
 	{
-		int code = -1;
+		int code = RESPONSE_CODE_INVALID;
 		if (www.responseHeaders != null) {
 			string status;
 			// The status line is expected as "HTTP/1.1 200 OK": three or more words, the second
