@@ -121,13 +121,13 @@ public class DialogPickThemeController : DialogController
 
         if (GameTheme.instance.IsUseCommonTheme())
         {
-            selectedIndex = -1;
+            selectedIndex = noneSelectedIndex;
         }
 
 		// Focus falls on the second entry when nothing is selected or the selected entry has id
 		// 1000000, so the first entry is not shown first.
 		if (selectedIndex >= 0) {
-			if (loadedBackdropBeans[selectedIndex].id != 1000000) {
+			if (loadedBackdropBeans[selectedIndex].id != GameTheme.DEFAULT_THEME_ID) {
 				scrollPicker.FocusIndex (selectedIndex);
 			} else {
 				//当使用common theme时 selectedIndex会==0 这样会让 登入界面和游戏内界面 闪现common theme的过程 

@@ -325,7 +325,7 @@ public class ThemeStore : MonoBehaviour
             }
         });
         int index = resource.FindIndex (delegate(ThemeBean obj) {
-            return obj.id == 1000000;
+            return obj.id == GameTheme.DEFAULT_THEME_ID;
         });
         if (index >= 0 && index < resource.Count) {
             ThemeBean bean = resource [index];
