@@ -296,7 +296,7 @@ public class DialogPickThemeController : DialogController
 		prefab.GetComponent<ThemeItem>().bean = item;
 		
 
-		GameObject go = GameObject.Instantiate(prefab, scrollPicker.content.transform) as GameObject;
+		GameObject go = GameObject.Instantiate(prefab, scrollPicker.content.transform);
 		ThemeItem itemScript = go.GetComponent<ThemeItem>();
 		int ownedAmount = OwnedItems.GetInstance().GetOwnedCount(item.id);
 		itemScript.owned = ownedAmount > 0;

@@ -19,7 +19,7 @@ public class ThemeLocalConfigReader {
 	}
 
 	private static void LoadBornGrantedThemeConfig() {
-		TextAsset bundle = (TextAsset)Resources.Load<TextAsset>(BORN_GRANTED_CONFIG_JSON);
+		TextAsset bundle = Resources.Load<TextAsset>(BORN_GRANTED_CONFIG_JSON);
 		JSONNode node = JSON.Parse(bundle.text);
 		bornGrantedThemeConfig = new Dictionary<ThemeConfigType, int[]>();
 		string[] names = System.Enum.GetNames(typeof(ThemeConfigType));
@@ -59,7 +59,7 @@ public class ThemeLocalConfigReader {
 	}
 
 	private static void LoadWinnableThemeConfigBuiltin() {
-		TextAsset bundle = (TextAsset)Resources.Load<TextAsset>(WINNABLE_CONFIG_JSON);
+		TextAsset bundle = Resources.Load<TextAsset>(WINNABLE_CONFIG_JSON);
 		JSONNode node = JSON.Parse(bundle.text);
 		winnableThemeConfig = new WinnableThemeConfig();
 		winnableThemeConfig.items = new WinnableThemeConfig.WinnableItem[node["items"].Count];
