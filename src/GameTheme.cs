@@ -249,8 +249,7 @@ public class GameTheme : Observable
         private AssetBundle GetAssetBundle(out string path)
         {
             path = ThemePathUtils.GetBundlePath(GetCurrentSourceId(), false);
-            var bundle = AssetBundleUtils.LoadFromLocalFile(path);
-            return bundle;
+            return AssetBundleUtils.LoadFromLocalFile(path);
         }
 
         protected virtual string GetAssetPath(ThemeChildType childType)

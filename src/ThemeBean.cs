@@ -21,7 +21,7 @@ public class ThemeBean {
     public int weight = -1;
 
 	public override string ToString() {
-		string info = "[ThemeBean]" 
+		return "[ThemeBean]" 
 			+ "{ id : " + id
 			+ " ,bundleType = " + bundleType
 			+ " ,type = " + type.ToString()
@@ -33,7 +33,6 @@ public class ThemeBean {
 			+ " ,thumbUrl = " + thumbUrl
 			+ " ,downUrl = " + downUrl
 			+ "}";
-		return info;
 	}
 
 	/// <summary>

@@ -86,8 +86,7 @@ public class ThemeThumbLoader : Observable {
                 callback (texture, false);
             } else if (File.Exists (cacheFileName)) {
                 Debug.Log (">>>cacheFileName Exists" + cacheFileName);
-                LoadTextureTask task = new LoadTextureTask (cacheFileName, callback).Load ();
-                return task;
+                return new LoadTextureTask (cacheFileName, callback).Load ();
             }
         }
         return null;
