@@ -53,9 +53,9 @@ public class ThemeStoreParaser {
                     } else {
                         // int.Parse throws on a non-numeric id, which aborts the whole parse.
                         int tabId = ThemeParser.GetTabId (int.Parse (resItem.id));
-                        int result2 = -1;
-                        // If the price does not parse, TryParse sets result2 to 0, not -1.
-                        int.TryParse (resItem.price, out result2);
+                        int parsedPrice = -1;
+                        // If the price does not parse, TryParse sets parsedPrice to 0, not -1.
+                        int.TryParse (resItem.price, out parsedPrice);
                         // The parsed price fills winCount for win-unlocked items, or price for
                         // coin items. The other field is set to -1, and free items get -1 in both.
                         tempResult.Add (new ThemeBean () {
@@ -63,8 +63,8 @@ public class ThemeStoreParaser {
                             bundleType = ThemeParser.GetBundleType (resItem.id),
                             type = ThemeParser.GetConfigType (resItem.id),
                             sourceId = ThemeParser.GetSourceId (resItem.id),
-                            winCount = resItem.payType == PAY_TYPE_WIN ? result2 : -1,
-                            price = resItem.payType == PAY_TYPE_COIN ? result2 : -1,
+                            winCount = resItem.payType == PAY_TYPE_WIN ? parsedPrice : -1,
+                            price = resItem.payType == PAY_TYPE_COIN ? parsedPrice : -1,
                             tab = tabId > 0 ? tabId : 0,
                             thumbUrl = resItem.previewUrl,
                             downUrl = resItem.downloadUrl,
