@@ -138,17 +138,17 @@ public class ResApiService{
 
             // Each child's data is looked up at the top of data by the child's id, not nested
             // under the parent.
-            ResModuleInfo data0 = ResModuleInfo.CreateFromJson(childModules[i]);
-            ResModuleData data1 = ResModuleData.CreateFromJson(dataRoot[data0.id]);
+            ResModuleInfo moduleInfo = ResModuleInfo.CreateFromJson(childModules[i]);
+            ResModuleData moduleData = ResModuleData.CreateFromJson(dataRoot[moduleInfo.id]);
             // Falls back to a locally configured name when the server gives none.
-            if (string.IsNullOrEmpty(data1.name))
+            if (string.IsNullOrEmpty(moduleData.name))
             {
-                data1.name = ResConfig.GetSubmoduleName(moduleID, data1.id);
+                moduleData.name = ResConfig.GetSubmoduleName(moduleID, moduleData.id);
             }
-            summary.moduleDic[data0.id] = data1;
-            summary.childs.Add(data1);
-            summary.modulesInfo.Add(data0);
-            Debug.Log(">>>Add1:" + data0.id);
+            summary.moduleDic[moduleInfo.id] = moduleData;
+            summary.childs.Add(moduleData);
+            summary.modulesInfo.Add(moduleInfo);
+            Debug.Log(">>>Add1:" + moduleInfo.id);
         }
 
         return summary;
