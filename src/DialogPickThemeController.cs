@@ -92,7 +92,7 @@ public class DialogPickThemeController : DialogController
 		scrollPicker.RemoveAllChildren();
 
 		//unpack
-		List<ThemeBean> loadedBackdropBeans = GetThemesList();
+		List<ThemeBean> themeBeans = GetThemesList();
 
 		int configId = GameTheme.instance.GetAppliedIDint(ThemeConfigType.MainTheme);
 
@@ -102,15 +102,15 @@ public class DialogPickThemeController : DialogController
 		selectedIndex = noneSelectedIndex;
 
 		int index = 0;
-		for(int i = 0; i < loadedBackdropBeans.Count; i++)
+		for(int i = 0; i < themeBeans.Count; i++)
 		{
-			ScrollPicker.ScrollPickItem themeScript = CreateThemeOption(index, configId, loadedBackdropBeans[i]).GetComponent<ScrollPicker.ScrollPickItem>();
+			ScrollPicker.ScrollPickItem themeScript = CreateThemeOption(index, configId, themeBeans[i]).GetComponent<ScrollPicker.ScrollPickItem>();
             themes.Add(themeScript);
-            itemsAll.Add(loadedBackdropBeans[i].id, themeScript.gameObject);
+            itemsAll.Add(themeBeans[i].id, themeScript.gameObject);
 
 			// An applied id may also be stored offset by ResConfig.THEME_VERSION_DIS, so both
 			// forms select the entry.
-			if((loadedBackdropBeans[i].id == configId) || ((loadedBackdropBeans[i].id - ResConfig.THEME_VERSION_DIS) == configId))
+			if((themeBeans[i].id == configId) || ((themeBeans[i].id - ResConfig.THEME_VERSION_DIS) == configId))
             {
                 selectedIndex = index;
             }
@@ -127,14 +127,14 @@ public class DialogPickThemeController : DialogController
 		// Focus falls on the second entry when nothing is selected or the selected entry has id
 		// 1000000, so the first entry is not shown first.
 		if (selectedIndex >= 0) {
-			if (loadedBackdropBeans[selectedIndex].id != GameTheme.DEFAULT_THEME_ID) {
+			if (themeBeans[selectedIndex].id != GameTheme.DEFAULT_THEME_ID) {
 				scrollPicker.FocusIndex (selectedIndex);
 			} else {
 				//当使用common theme时 selectedIndex会==0 这样会让 登入界面和游戏内界面 闪现common theme的过程 
-				scrollPicker.FocusIndex (loadedBackdropBeans.Count > 1 ? 1 : selectedIndex);
+				scrollPicker.FocusIndex (themeBeans.Count > 1 ? 1 : selectedIndex);
 			}
 		} else {
-			scrollPicker.FocusIndex(loadedBackdropBeans.Count > 1 ? 1 : 0);
+			scrollPicker.FocusIndex(themeBeans.Count > 1 ? 1 : 0);
 		}
 	}
 
@@ -222,8 +222,8 @@ public class DialogPickThemeController : DialogController
 	{
 		StopCoroutine("ResetRefreshStateInSecs");
 		isRefreshing = false;
-		ThemeBeanResult bean = GetResourceData();
-		if (bean != null)
+		ThemeBeanResult data = GetResourceData();
+		if (data != null)
 		{
 			buttonRefresh.GetComponent<Animator>().Play("MoveUp");
 			UpdateOptionsPanel();
@@ -240,8 +240,8 @@ public class DialogPickThemeController : DialogController
 		// Buttons do nothing while the show or dismiss animation runs.
 		if (animate == null)
 		{
-			GameObject dialogPrefab2 = DialogManager.Instance.LoadDialog("DialogPickBackdrop");
-			DialogManager.Instance.ShowDialog(dialogPrefab2);
+			GameObject dialogPrefab = DialogManager.Instance.LoadDialog("DialogPickBackdrop");
+			DialogManager.Instance.ShowDialog(dialogPrefab);
 
 			Prefs.Instance.SetInt("unseen_new_backdrop_count", 0);
 			Prefs.Instance.Save();
@@ -254,8 +254,8 @@ public class DialogPickThemeController : DialogController
 	{
 		if (animate == null)
 		{
-			GameObject dialogPrefab2 = DialogManager.Instance.LoadDialog("DialogPickCardBack");
-			DialogManager.Instance.ShowDialog(dialogPrefab2);
+			GameObject dialogPrefab = DialogManager.Instance.LoadDialog("DialogPickCardBack");
+			DialogManager.Instance.ShowDialog(dialogPrefab);
 
 			Prefs.Instance.SetInt("unseen_new_cardback_count", 0);
 			Prefs.Instance.Save();
@@ -268,8 +268,8 @@ public class DialogPickThemeController : DialogController
 	{
 		if (animate == null)
 		{
-			GameObject dialogPrefab2 = DialogManager.Instance.LoadDialog("DialogPickCardFace");
-			DialogManager.Instance.ShowDialog(dialogPrefab2);
+			GameObject dialogPrefab = DialogManager.Instance.LoadDialog("DialogPickCardFace");
+			DialogManager.Instance.ShowDialog(dialogPrefab);
 
 			Prefs.Instance.SetInt("unseen_new_cardface_count", 0);
 			Prefs.Instance.Save();
@@ -406,9 +406,9 @@ public class DialogPickThemeController : DialogController
 		if (AppUtils.IsNetworkConnected ()) {
 			Debug.Log (">>>Connected");
 			GameObject dialogPrefab = DialogManager.Instance.LoadDialog ("DialogDownloadProgress");
-			WeakReference thisController = new WeakReference (DialogManager.Instance.ShowDialog (dialogPrefab) as DialogDownloadProgressController);
-			(thisController.Target as DialogDownloadProgressController).themeBean = opt.bean;
-			(thisController.Target as DialogDownloadProgressController).onTaskComplete = delegate(DialogDownloadProgressController downloadController, WWWExecutor.Task task) {
+			WeakReference progressDialog = new WeakReference (DialogManager.Instance.ShowDialog (dialogPrefab) as DialogDownloadProgressController);
+			(progressDialog.Target as DialogDownloadProgressController).themeBean = opt.bean;
+			(progressDialog.Target as DialogDownloadProgressController).onTaskComplete = delegate(DialogDownloadProgressController downloadController, WWWExecutor.Task task) {
 				Debug.Log (">>>OnTaskComplete");
 				// After download the toggle is set and the handler is also called directly, so the
 				// theme is applied even if the toggle was already on.
