@@ -89,8 +89,8 @@ public class AssetBundleUtils
                 if (responseCode == WWWUtils.RESPONSE_CODE_SUCCESS)
                 {
                     //已经下载完成，记录下来
-                    var obj = Prefs.Instance.GetJson(KEY_DOWNLOADED_ASSET);
-                    JSONArray jsonArray = obj[JSON_KEY_ASSET_ARRAY].AsArray;
+                    var downloadedJson = Prefs.Instance.GetJson(KEY_DOWNLOADED_ASSET);
+                    JSONArray jsonArray = downloadedJson[JSON_KEY_ASSET_ARRAY].AsArray;
                     // An id already listed, e.g. downloaded again after a version update, is not
                     // added twice; GetDownloadedAssetArr later removes entries that are no longer
                     // valid.
@@ -103,7 +103,7 @@ public class AssetBundleUtils
                     {
                         jsonArray.Add(bean.id + "");
                     }
-                    Prefs.Instance.SetJson(KEY_DOWNLOADED_ASSET, obj);
+                    Prefs.Instance.SetJson(KEY_DOWNLOADED_ASSET, downloadedJson);
                     Prefs.Instance.Save();
 
                     //下载完成，记录拥有的版本号
@@ -146,8 +146,8 @@ public class AssetBundleUtils
     /// </summary>
     public static JSONArray GetDownloadedAssetArr()
     {
-        var obj = Prefs.Instance.GetJson(KEY_DOWNLOADED_ASSET);
-        JSONArray jsonArray = obj[JSON_KEY_ASSET_ARRAY].AsArray;
+        var downloadedJson = Prefs.Instance.GetJson(KEY_DOWNLOADED_ASSET);
+        JSONArray jsonArray = downloadedJson[JSON_KEY_ASSET_ARRAY].AsArray;
 
         bool modified = false;
         for (int i = 0; i < jsonArray.Count; i++)
@@ -178,7 +178,7 @@ public class AssetBundleUtils
         // Writes back only when something was removed, to avoid needless saves.
         if (modified)
         {
-            Prefs.Instance.SetJson(KEY_DOWNLOADED_ASSET, obj);
+            Prefs.Instance.SetJson(KEY_DOWNLOADED_ASSET, downloadedJson);
             Prefs.Instance.Save();
         }
 
