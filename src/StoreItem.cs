@@ -86,8 +86,8 @@ public class StoreItem : MonoBehaviour, Observer {
     /// </summary>
     public static StoreItem Create(GameObject prefab, Transform parent, ThemeBean bean) {
         prefab.GetComponent<StoreItem>().bean = bean;
-        GameObject obj = GameObject.Instantiate(prefab, parent);
-        return obj.GetComponent<StoreItem>();
+        GameObject cell = GameObject.Instantiate(prefab, parent);
+        return cell.GetComponent<StoreItem>();
     }
 
     void Awake() {

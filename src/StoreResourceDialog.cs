@@ -124,16 +124,16 @@ public class StoreResourceDialog : DialogController {
                 if(itemsDict.ContainsKey(dataList[i].id)) {
                     created.Add(itemsDict[dataList[i].id]);
                 } else {
-                    GameObject obj = CreateResourceOption(dataList[i], parent);
-                    itemsDict.Add(dataList[i].id, obj);
-                    created.Add(obj);
+                    GameObject cell = CreateResourceOption(dataList[i], parent);
+                    itemsDict.Add(dataList[i].id, cell);
+                    created.Add(cell);
                 }
                 SelectItemOfId(dataList[i].id, false, itemsDict); // 这里不创建新数据
             }
         }
         // 挂接到GridLayoutGroup
-        foreach(GameObject obj in created) {
-            obj.transform.SetParent(parent);
+        foreach(GameObject cell in created) {
+            cell.transform.SetParent(parent);
         }
         // 修复最后一行
         GridLayoutGroup group = parent.GetComponent<GridLayoutGroup>();
