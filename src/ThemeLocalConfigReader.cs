@@ -19,25 +19,25 @@ public class ThemeLocalConfigReader {
 	}
 
 	private static void LoadBornGrantedThemeConfig() {
-		TextAsset bundle = Resources.Load<TextAsset>(BORN_GRANTED_CONFIG_JSON);
-		JSONNode node = JSON.Parse(bundle.text);
+		TextAsset configAsset = Resources.Load<TextAsset>(BORN_GRANTED_CONFIG_JSON);
+		JSONNode node = JSON.Parse(configAsset.text);
 		bornGrantedThemeConfig = new Dictionary<ThemeConfigType, int[]>();
 		string[] names = System.Enum.GetNames(typeof(ThemeConfigType));
 		foreach (string name in names) {
 			ThemeConfigType type = (ThemeConfigType)System.Enum.Parse(typeof(ThemeConfigType), name);
-			JSONArray array = node[name] as JSONArray;
+			JSONArray jsonIds = node[name] as JSONArray;
 			// Types with no array in the JSON get no entry, and GetLocalResourceArray then throws
 			// for them.
-			if (array != null) {
-				int[] grantedResIds = new int[array.Count] ;
+			if (jsonIds != null) {
+				int[] grantedResIds = new int[jsonIds.Count] ;
 				if (bornGrantedThemeConfig.ContainsKey(type)) {
 					bornGrantedThemeConfig[type] = grantedResIds;
 				} else {
 					bornGrantedThemeConfig.Add(type, grantedResIds);
 				}
 
-				for (int i = 0; i < array.Count; i++) {
-					grantedResIds[i] = array[i].AsInt;
+				for (int i = 0; i < jsonIds.Count; i++) {
+					grantedResIds[i] = jsonIds[i].AsInt;
 				}
 			}
 		}
@@ -59,8 +59,8 @@ public class ThemeLocalConfigReader {
 	}
 
 	private static void LoadWinnableThemeConfigBuiltin() {
-		TextAsset bundle = Resources.Load<TextAsset>(WINNABLE_CONFIG_JSON);
-		JSONNode node = JSON.Parse(bundle.text);
+		TextAsset configAsset = Resources.Load<TextAsset>(WINNABLE_CONFIG_JSON);
+		JSONNode node = JSON.Parse(configAsset.text);
 		winnableThemeConfig = new WinnableThemeConfig();
 		winnableThemeConfig.items = new WinnableThemeConfig.WinnableItem[node["items"].Count];
 		for (int i = 0; i < winnableThemeConfig.items.Length; i++) {
@@ -120,7 +120,7 @@ public class ThemeLocalConfigReader {
 
 	public static WinnableThemeConfig.WinnableItem GetItemConfig(int id) {
 		WinnableThemeConfig config = GetWinnableThemeConfig();
-		return System.Array.Find(config.items, obj => obj.id == id);
+		return System.Array.Find(config.items, item => item.id == id);
 	}
 
 	/// <summary>
