@@ -324,8 +324,8 @@ public class ThemeStore : MonoBehaviour
                 }
             }
         });
-        int index = resource.FindIndex (delegate(ThemeBean obj) {
-            return obj.id == GameTheme.DEFAULT_THEME_ID;
+        int index = resource.FindIndex (delegate(ThemeBean item) {
+            return item.id == GameTheme.DEFAULT_THEME_ID;
         });
         if (index >= 0 && index < resource.Count) {
             ThemeBean bean = resource [index];
@@ -341,9 +341,9 @@ public class ThemeStore : MonoBehaviour
     /// </summary>
     private void AddLocalResource (ThemeConfigType type, List<ThemeBean> resource, bool needSort = true)
     {
-        string[] array = ThemeLocalConfigReader.GetLocalResourceArray (type);
-        for (int i = 0; i < array.Length; i++) {
-            ThemeBean bean = ThemeParser.GetBean (array [i]);
+        string[] localIds = ThemeLocalConfigReader.GetLocalResourceArray (type);
+        for (int i = 0; i < localIds.Length; i++) {
+            ThemeBean bean = ThemeParser.GetBean (localIds [i]);
             if (!resource.Contains (bean)) {
                 resource.Add (bean);
             }
