@@ -294,11 +294,11 @@ public class GameTheme : Observable
             // empty path leaves the current sprite as it is.
             if (GameTheme.instance.IsUseCommonTheme() && (childType == ThemeChildType.NavigationBarBg || childType == ThemeChildType.StatusBarBg || childType == ThemeChildType.Foundation))
             {
-                string assertPath = ThemePathUtils.GetCommonThemeResPath(childType);
-                if (!string.IsNullOrEmpty(assertPath))
+                string assetPath = ThemePathUtils.GetCommonThemeResPath(childType);
+                if (!string.IsNullOrEmpty(assetPath))
                 {
-                    Sprite assert = Resources.Load<Sprite>(assertPath);
-                    OnSpriteUpdate(assert);
+                    Sprite asset = Resources.Load<Sprite>(assetPath);
+                    OnSpriteUpdate(asset);
                 }
             }
             else
