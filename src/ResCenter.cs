@@ -18,9 +18,9 @@ public class ResCenter : MonoBehaviour
             // the app.
             if (sInstance == null)
             {
-                var obj = new GameObject(OBJ_NAME);
+                var go = new GameObject(OBJ_NAME);
 
-                sInstance = obj.AddComponent<ResCenter>();
+                sInstance = go.AddComponent<ResCenter>();
             }
 
             return sInstance;
