@@ -488,8 +488,8 @@ public class DialogGameResultController : DialogController
         string key = Prefs.GetBestScoreKey(scoring);
         if (Prefs.Instance.ContainsKey(key))
         {
-            int num = Prefs.Instance.GetInt(key);
-            if (num >= score)
+            int bestScore = Prefs.Instance.GetInt(key);
+            if (bestScore >= score)
             {
                 result = false;
             }
@@ -512,18 +512,18 @@ public class DialogGameResultController : DialogController
     private int FinishDailyChallengeGame()
     {
         int result;
-        int num1 = Prefs.Instance.GetInt("total_win_token");
-        int num2 = Prefs.Instance.GetInt("valid_win_token");
-        num1++;
+        int totalWinToken = Prefs.Instance.GetInt("total_win_token");
+        int validWinToken = Prefs.Instance.GetInt("valid_win_token");
+        totalWinToken++;
         string[] key = {"daily_chest_3", "daily_chest_5", "daily_chest_7"};
         int[] winPerChest = {3, 5, 7};
-        if (num2 < winPerChest[winPerChest.Length - 1])
+        if (validWinToken < winPerChest[winPerChest.Length - 1])
         {
-            num2++;
+            validWinToken++;
             result = 1;
             for (int loop = 0; loop < winPerChest.Length; loop++)
             {
-                if (num2 == winPerChest[loop])
+                if (validWinToken == winPerChest[loop])
                 {
                     Prefs.Instance.SetInt(key[loop], 1);
                     break;
@@ -537,8 +537,8 @@ public class DialogGameResultController : DialogController
         // The day record is added even when the valid-win count is already full.
         DailyChallengeRecords.Instance.AddRecord(game.year, game.month, game.day);
         DailyChallengeRecords.Instance.OutputToPrefs();
-        Prefs.Instance.SetInt("total_win_token", num1);
-        Prefs.Instance.SetInt("valid_win_token", num2);
+        Prefs.Instance.SetInt("total_win_token", totalWinToken);
+        Prefs.Instance.SetInt("valid_win_token", validWinToken);
         Prefs.Instance.Save();
         return result;
     }
