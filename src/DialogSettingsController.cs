@@ -135,13 +135,13 @@ public class DialogSettingsController : DialogController
     {
         Prefs.Instance.SetBool("vegas", isOn);
         Prefs.Instance.Save();
-        bool flag = Prefs.Instance.GetBool("vegas");
+        bool vegasOn = Prefs.Instance.GetBool("vegas");
         // Both Vegas scoring variants count as Vegas, so switching only cumulative never
         // prompts.
-        bool flag2 = game.scoringMethod == ScoringMethod.VEGAS || game.scoringMethod == ScoringMethod.VEGAS_CUMULATIVE;
+        bool playingVegas = game.scoringMethod == ScoringMethod.VEGAS || game.scoringMethod == ScoringMethod.VEGAS_CUMULATIVE;
         if (game.currentState == Game.State.RunningPlaying || game.currentState == Game.State.RunningPreparing)
         {
-            if (flag != flag2)
+            if (vegasOn != playingVegas)
             {
                 string text;
                 if (Prefs.Instance.GetBool("vegas"))
@@ -228,14 +228,14 @@ public class DialogSettingsController : DialogController
 
     public void OnClickUseData()
     {
-        GameObject gameObject = DialogManager.Instance.LoadDialog("DialogCancelGDPR");
-        DialogManager.Instance.ShowDialog(gameObject);
+        GameObject dialogPrefab = DialogManager.Instance.LoadDialog("DialogCancelGDPR");
+        DialogManager.Instance.ShowDialog(dialogPrefab);
     }
 
     public void OnClickAboutUs()
     {
-        GameObject gameObject = DialogManager.Instance.LoadDialog("DialogAboutUs");
+        GameObject dialogPrefab = DialogManager.Instance.LoadDialog("DialogAboutUs");
         this.Dismiss();
-        DialogManager.Instance.ShowDialog(gameObject);
+        DialogManager.Instance.ShowDialog(dialogPrefab);
     }
 }
