@@ -31,14 +31,14 @@ public class DialogTwoButtonsController : DialogController
     /// </summary>
     protected override void Start()
     {
-        float height = this._textMessage.rectTransform.rect.size.y;
+        float heightBefore = this._textMessage.rectTransform.rect.size.y;
         this._textMessage.text = this.message;
         this._textMessage.gameObject.AddComponent<ContentSizeFitter>();
         this._textMessage.GetComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
         LayoutRebuilder.ForceRebuildLayoutImmediate(this._textMessage.rectTransform);
-        float height2 = this._textMessage.rectTransform.rect.size.y;
-        this._frame.rectTransform.offsetMax = new Vector2(this._frame.rectTransform.offsetMax.x, this._frame.rectTransform.offsetMax.y + (height2 - height) * 0.5f);
-        this._frame.rectTransform.offsetMin = new Vector2(this._frame.rectTransform.offsetMin.x, this._frame.rectTransform.offsetMin.y - (height2 - height) * 0.5f);
+        float heightAfter = this._textMessage.rectTransform.rect.size.y;
+        this._frame.rectTransform.offsetMax = new Vector2(this._frame.rectTransform.offsetMax.x, this._frame.rectTransform.offsetMax.y + (heightAfter - heightBefore) * 0.5f);
+        this._frame.rectTransform.offsetMin = new Vector2(this._frame.rectTransform.offsetMin.x, this._frame.rectTransform.offsetMin.y - (heightAfter - heightBefore) * 0.5f);
         // Start runs after Show has set message, so the text is filled here and not in Show.
         base.Start();
     }
@@ -106,9 +106,9 @@ public class DialogTwoButtonsController : DialogController
 
     public static DialogController Show(string msg, string strLeft, DialogTwoButtonsController.ButtonColor colorL, string strRight, DialogTwoButtonsController.ButtonColor colorR, System.Action<DialogController> callbackLeft, System.Action<DialogController> callbackRight = null)
     {
-        GameObject gameObject = DialogManager.Instance.LoadDialog("DialogTwoButtons");
+        GameObject dialogPrefab = DialogManager.Instance.LoadDialog("DialogTwoButtons");
         // The cast assumes the "DialogTwoButtons" prefab carries this controller.
-        DialogTwoButtonsController dialogTwoButtonsController = DialogManager.Instance.ShowDialog(gameObject) as DialogTwoButtonsController;
+        DialogTwoButtonsController dialogTwoButtonsController = DialogManager.Instance.ShowDialog(dialogPrefab) as DialogTwoButtonsController;
         dialogTwoButtonsController.message = msg;
         dialogTwoButtonsController.SetButtonLeft(strLeft, colorL);
         dialogTwoButtonsController.SetButtonRight(strRight, colorR);
