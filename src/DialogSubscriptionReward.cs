@@ -17,10 +17,10 @@ public class DialogSubscriptionReward : DialogController
     {
         this.m_Panel1.SetActive(hasTheme);
         this.m_CoinPile2.SetActive(!hasTheme);
-        Transform transform = (!hasTheme) ? this.m_CoinPile2.transform.Find(count.ToString()) : this.m_CoinPile1.transform.Find(count.ToString());
-        if (transform != null)
+        Transform countChild = (!hasTheme) ? this.m_CoinPile2.transform.Find(count.ToString()) : this.m_CoinPile1.transform.Find(count.ToString());
+        if (countChild != null)
         {
-            transform.gameObject.SetActive(true);
+            countChild.gameObject.SetActive(true);
         }
     }
 }
