@@ -199,8 +199,8 @@ public class DialogGameController : DialogController
 			|| game.currentState == Game.State.RunningPreparing ) {
 			
 			string msg = "BY TURNING {0} VEGAS MODE, YOU CAN START A NEW GAME IN {1} OR RESUME THE CURRENT MODE AND START NEXT GAME IN {1}.";
-			string format = string.Format (msg, "OFF", "STANDARD MODE");
-			DialogTwoButtonsController.Show (format, 
+			string text = string.Format (msg, "OFF", "STANDARD MODE");
+			DialogTwoButtonsController.Show (text, 
 				"RESUME", DialogTwoButtonsController.ButtonColor.GREEN,
 				"NEW GAME", DialogTwoButtonsController.ButtonColor.GREEN,
 				null, (DialogController okController) => {
@@ -225,8 +225,8 @@ public class DialogGameController : DialogController
 			|| game.currentState  == Game.State.RunningPreparing ) {
 			
 			string msg = "BY TURNING {0} VEGAS MODE, YOU CAN START A NEW GAME IN {1} OR RESUME THE CURRENT MODE AND START NEXT GAME IN {1}.";
-			string format = string.Format (msg, "ON", "VEGAS MODE");
-			DialogTwoButtonsController.Show (format, 
+			string text = string.Format (msg, "ON", "VEGAS MODE");
+			DialogTwoButtonsController.Show (text, 
 				"RESUME", DialogTwoButtonsController.ButtonColor.GREEN,
 				"NEW GAME", DialogTwoButtonsController.ButtonColor.GREEN,
 				null, (DialogController okController) => {
@@ -275,12 +275,12 @@ public class DialogGameController : DialogController
 	}
 
 	private void UpdateRedDot() {
-		string l = Prefs.Instance.GetString("enter_daily_challenge_time_last");
-		DateTime d = DateTime.Now;
+		string lastEnterDate = Prefs.Instance.GetString("enter_daily_challenge_time_last");
+		DateTime now = DateTime.Now;
 		// Formats today as yyyy-MM-dd to compare with the last date the daily challenge was
 		// entered; the dot shows until it has been entered today.
-		string s = string.Format("{0}-{1:D2}-{2:D2}", d.Year, d.Month, d.Day);
-		redDot.gameObject.SetActive(l != s);
+		string today = string.Format("{0}-{1:D2}-{2:D2}", now.Year, now.Month, now.Day);
+		redDot.gameObject.SetActive(lastEnterDate != today);
 	}
 
 	private void OnPurchaseUpdate(int id, int oldValue, int newValue) {
@@ -348,9 +348,9 @@ public class DialogGameController : DialogController
 	/// Missing buttons are ignored; a layout rebuild is scheduled only when a button was found.
 	/// </summary>
 	private void RemoveButton(string buttonName) {
-		Transform removeAdsButton = _mainFrame.transform.Find(buttonName);
-		if(removeAdsButton != null) {
-			removeAdsButton.gameObject.SetActive(false);
+		Transform button = _mainFrame.transform.Find(buttonName);
+		if(button != null) {
+			button.gameObject.SetActive(false);
 			needRebuild = true;
 		}
 	}
