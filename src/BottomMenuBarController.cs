@@ -132,12 +132,12 @@ public class BottomMenuBarController : MonoBehaviour
     /// Banner状态变化的回调
     /// </summary>
     /// <param name="state">Banner状态</param>
-    /// <param name="arg2">Banner状态参数</param>
-    private void OnBannerStateChanged(AdManager.AdState state, int arg2)
+    /// <param name="bannerHeight">Banner状态参数</param>
+    private void OnBannerStateChanged(AdManager.AdState state, int bannerHeight)
     {
         if (state == AdManager.AdState.Shown)
         {
-            mBannerHeight = arg2 / mScaleFactor;
+            mBannerHeight = bannerHeight / mScaleFactor;
             UpdatePosition();
         }
         else if (state == AdManager.AdState.Finished)
