@@ -223,7 +223,7 @@ public class DialogDailyChallengeController : DialogController
 	{
 		// The bar index is the first threshold above the count, or -1 once the count reaches 7 or
 		// more, which means the bar is full.
-		int newPointerIndex = Array.FindIndex (chestRequirements, obj => itemIndex < obj);
+		int newPointerIndex = Array.FindIndex (chestRequirements, requirement => itemIndex < requirement);
 		float lastIndexProgress = GetProgress (newPointerIndex - 1);
 		float newIndexProgress = GetProgress (newPointerIndex);
 		int lastRequirement = newPointerIndex > 0 ? chestRequirements [newPointerIndex - 1] : 0;
@@ -433,13 +433,13 @@ public class DialogDailyChallengeController : DialogController
 		}
 	}
 
-	void SelectDayItem(GameObject obj) {
+	void SelectDayItem(GameObject dayItemObject) {
 		if (selectedDayItem != null) {
 			selectedDayItem.GetComponent<DayItem> ().selected = false;
 		}
-		if (obj != null) {
-			DayItem item = obj.GetComponent<DayItem> ();
-			obj.GetComponent<DayItem>().selected = true;
+		if (dayItemObject != null) {
+			DayItem item = dayItemObject.GetComponent<DayItem> ();
+			dayItemObject.GetComponent<DayItem>().selected = true;
 			buttonStart.gameObject.SetActive (true);
 			// A day already recorded shows "complete" and cannot be started again.
 			buttonStart.interactable = !DailyChallengeRecords.Instance.HasRecord(currentYear, currentMonth, item.day);
@@ -448,7 +448,7 @@ public class DialogDailyChallengeController : DialogController
 		} else {
 			buttonStart.gameObject.SetActive (false);
 		}
-		selectedDayItem = obj;
+		selectedDayItem = dayItemObject;
 
 	}
 
@@ -495,7 +495,7 @@ public class DialogDailyChallengeController : DialogController
 		DialogManager.Instance.ShowDialog(dialogPrefab);
 		// The clicked chest is found from the event system selection; with no match the index is
 		// -1.
-		int index = Array.FindIndex (chests, obj => EventSystem.current.currentSelectedGameObject == obj.gameObject);
+		int index = Array.FindIndex (chests, chest => EventSystem.current.currentSelectedGameObject == chest.gameObject);
 		OpenChest (index);
 		AppUtils.Upload101WithTab ("solitaire_daily_reward", string.Empty, index + 1);
 		AppUtils.UACTrackEvent ("solitaire_daily_reward");
