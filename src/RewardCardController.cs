@@ -140,12 +140,12 @@ public class RewardCardController : MonoBehaviour
                      sum += probs[i];
               }
               int rand = UnityEngine.Random.Range(0, sum);
-              int temp = 0;
+              int runningTotal = 0;
               int resultIdx = 0;
               for (int i = 0; i < probs.Length; ++i)
               {
-                     temp += probs[i];
-                     if (rand < temp)
+                     runningTotal += probs[i];
+                     if (rand < runningTotal)
                      {
                             resultIdx = i;
                             break;
