@@ -29,9 +29,9 @@ public class DialogSubscriptionController : DialogController
         // The agreement text grows to its preferred height and the content grows by the same
         // amount, so the scroll area fits the text. For example, preferred 300 against 200 adds
         // 100 to the content.
-        float num = this.m_AgreementText.preferredHeight - this.m_AgreementText.rectTransform.sizeDelta.y;
+        float extraHeight = this.m_AgreementText.preferredHeight - this.m_AgreementText.rectTransform.sizeDelta.y;
         this.m_AgreementText.rectTransform.sizeDelta = new Vector2(this.m_AgreementText.rectTransform.sizeDelta.x, this.m_AgreementText.preferredHeight);
-        this.m_Content.sizeDelta = new Vector2(this.m_Content.sizeDelta.x, this.m_Content.sizeDelta.y + num);
+        this.m_Content.sizeDelta = new Vector2(this.m_Content.sizeDelta.x, this.m_Content.sizeDelta.y + extraHeight);
         // This dialog closes itself when the "vip" pref becomes positive, for example after a
         // purchase. The listener is removed in OnDestroy.
         Prefs.Instance.AddOnValueChangeListener("vip", new System.Action<string>(this.OnVipLevelChanged));
