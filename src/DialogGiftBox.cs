@@ -34,12 +34,12 @@ public class DialogGiftBox : DialogController
         {
             gift = Resources.Load<GameObject>("Prefabs/GiftBox/GiftCoin");
             // giftData must be a boxed int for coin gifts or the cast throws.
-            var num = (int)giftData;
+            var coins = (int)giftData;
             Transform numberRoot = gift.transform.Find("GiftCoin/CoinsNumber");
             // Only the child named exactly after the amount is shown, e.g. "50"; with no match no
             // number shows.
             for (int i = 0; i < numberRoot.childCount; i++)
-                numberRoot.GetChild(i).gameObject.SetActive(numberRoot.GetChild(i).gameObject.name == num.ToString());
+                numberRoot.GetChild(i).gameObject.SetActive(numberRoot.GetChild(i).gameObject.name == coins.ToString());
         }
         else
         {
