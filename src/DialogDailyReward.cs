@@ -92,10 +92,10 @@ public class DialogDailyReward : DialogController
 		// gains focus.
 		drawRewardCard.onFocusStartEvent += (RewardCardController a) => {
 			txCongratulations.SetActive(true);
-			RawImage i = txCongratulations.GetComponent<RawImage>();
-			i.color = new Color(i.color.r, i.color.g, i.color.b, 0);
+			RawImage image = txCongratulations.GetComponent<RawImage>();
+			image.color = new Color(image.color.r, image.color.g, image.color.b, 0);
 			new ActionRunAlphaChangeTo(drawRewardCard,
-				new UIRawImageAlphaAccessor(i), 1, 0.8f).Run();
+				new UIRawImageAlphaAccessor(image), 1, 0.8f).Run();
 		};
 
 		// The first acquisition only stores the card; the second also swaps the ad and skip
