@@ -24,7 +24,7 @@ public class DialogUseMagicController : DialogController
 
     protected override void Start()
     {
-        if (this.stickCount >= 16777215)
+        if (this.stickCount >= INFINITE_STICK_COUNT)
         {
             this._textCount.text = "∞";
         }
