@@ -460,7 +460,7 @@ public class DialogGameResultController : DialogController
         {
             AdManager.GetInstance().AddRewardedVideoListener(OnRewardVideoStateChange);
             // Video placement ids are parsed from strings at the call.
-            AdManager.GetInstance().ShowRewardedVideo(int.Parse("2"));
+            AdManager.GetInstance().ShowRewardedVideo(int.Parse(StatCode.ENTRANCE_REWARDED_VIDEO_FROM_CHEST));
         }
         else
         {
@@ -471,7 +471,7 @@ public class DialogGameResultController : DialogController
     public void OnClickExtraReward()
     {
         AdManager.GetInstance().AddRewardedVideoListener(OnRewardVideoStateChange);
-        AdManager.GetInstance().ShowRewardedVideo(int.Parse("7"));
+        AdManager.GetInstance().ShowRewardedVideo(int.Parse(StatCode.ENTRANCE_REWARDED_VIDEO_FROM_RESULT_EXTRA));
     }
 
     protected override void AnimateShow()

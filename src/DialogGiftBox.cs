@@ -63,7 +63,7 @@ public class DialogGiftBox : DialogController
 
     public void OnClickVideo()
     {
-        AdManager.GetInstance().ShowRewardedVideo(giftType == GiftType.Coins ? int.Parse("8") : int.Parse("9"));
+        AdManager.GetInstance().ShowRewardedVideo(giftType == GiftType.Coins ? int.Parse(StatCode.ENTRANCE_REWARDED_VIDEO_FROM_GIFT_BOX_COINS) : int.Parse(StatCode.ENTRANCE_REWARDED_VIDEO_FROM_GIFT_BOX_MAGIC));
         // The listener is added after the video is asked for and is removed only in OnDestroy.
         AdManager.GetInstance().AddRewardedVideoListener((state, arg2, arg3, arg4) =>
         {

@@ -78,7 +78,7 @@ public class DialogUseMagicController : DialogController
         if (this.type == DialogUseMagicController.Type.UserClickVideoUsable || this.type == DialogUseMagicController.Type.HintWatchVideoAndUseMagicStick || this.type == DialogUseMagicController.Type.WingBoxWatchVideoAndGetMagicStick)
         {
             AdManager.GetInstance().AddRewardedVideoListener(new System.Action<AdManager.RewardedVideoState, int, int, string>(this.OnRewardedVideoCallback));
-            AdManager.GetInstance().ShowRewardedVideo((this.type != DialogUseMagicController.Type.WingBoxWatchVideoAndGetMagicStick) ? int.Parse("1") : int.Parse("3"));
+            AdManager.GetInstance().ShowRewardedVideo((this.type != DialogUseMagicController.Type.WingBoxWatchVideoAndGetMagicStick) ? int.Parse(StatCode.ENTRANCE_REWARDED_VIDEO_FROM_MAGIC_STICK) : int.Parse(StatCode.ENTRANCE_REWARDED_VIDEO_FROM_WING_BOX));
         }
         else
         {
