@@ -12,27 +12,27 @@ public class DialogCoinsController : DialogController
 	public void OnClickBigPack()
 	{
         IapManager.Purchase(2);
-        AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", 6, false);
+        AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", StatCode.TAB_PAY_BIG_PACK, false);
 	}
     public void OnClickPackOne()
     {
         IapManager.Purchase(3);
-        AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", 2, false);
+        AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", StatCode.TAB_PAY_COINS_2500, false);
     }
     public void OnClickPackTwo()
     {
         IapManager.Purchase(4);
-        AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", 3, false);
+        AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", StatCode.TAB_PAY_COINS_5500, false);
     }
     public void OnClickPackThree()
     {
         IapManager.Purchase(5);
-        AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", 4, false);
+        AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", StatCode.TAB_PAY_COINS_10000, false);
     }
     public void OnClickPackFour()
     {
         IapManager.Purchase(1);
-        AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", 5, false);
+        AppUtils.Upload101("solitaire_pay_click", string.Empty, "2", StatCode.TAB_PAY_COINS_27000, false);
     }
     public static void Show()
     {

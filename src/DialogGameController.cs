@@ -262,7 +262,7 @@ public class DialogGameController : DialogController
 	public void OnClickButtonRemoveAds() {
 		IapManager.Purchase(0);
 
-		AppUtils.Upload101("solitaire_pay_click", string.Empty, "1", 1, false);
+		AppUtils.Upload101("solitaire_pay_click", string.Empty, "1", StatCode.TAB_PAY_REMOVE_ADS, false);
 	}
 
 	private void RemoveButtonRemoveAds() {
@@ -271,7 +271,7 @@ public class DialogGameController : DialogController
 
 	public void OnClickBigPack() {
 		IapManager.Purchase(2);
-		AppUtils.Upload101("solitaire_pay_click", string.Empty, "1", 6, false);
+		AppUtils.Upload101("solitaire_pay_click", string.Empty, "1", StatCode.TAB_PAY_BIG_PACK, false);
 	}
 
 	private void UpdateRedDot() {

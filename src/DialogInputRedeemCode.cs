@@ -57,7 +57,7 @@ public class DialogInputRedeemCode : DialogController
     {
         if (type == RedeemType.coins)
         {
-            ResourceController.GetInstance().GainCoins(value, 3);
+            ResourceController.GetInstance().GainCoins(value, StatCode.TAB_COINS_CHANGE_REDEEM);
         }
         else
         {

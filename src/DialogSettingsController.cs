@@ -222,7 +222,7 @@ public class DialogSettingsController : DialogController
         {
             Prefs.Instance.SetBool("left_hand_mode", isOn);
             Prefs.Instance.Save();
-            AppUtils.Upload101WithTab("solitaire_lefthanded", string.Empty, isOn ? 1 : 2);
+            AppUtils.Upload101WithTab("solitaire_lefthanded", string.Empty, isOn ? StatCode.TAB_MODE_LEFT_HAND_ON : StatCode.TAB_MODE_LEFT_HAND_OFF);
         }
     }
 

@@ -201,7 +201,7 @@ public class RewardCardController : MonoBehaviour
               switch (reward.rewardType)
               {
                      case RewardType.Coins:
-                            ResourceController.GetInstance().GainCoins(reward.rewardValue, 2);
+                            ResourceController.GetInstance().GainCoins(reward.rewardValue, StatCode.TAB_COINS_CHANGE_CHEST_REWARD);
                             print("RedeemReward Coins value = " + reward.rewardValue);
                             break;
                      case RewardType.Backdrop:
