@@ -297,7 +297,7 @@ public class DialogDailyChallengeController : DialogController
 		allDays = new GameObject[6 * 7];
 		allDays [0] = grid;
 		for (int i = 1; i < allDays.Length; ++i) {
-			var clone = GameObject.Instantiate (grid, grid.transform.parent) as GameObject;
+			var clone = GameObject.Instantiate (grid, grid.transform.parent);
 			allDays [i] = clone;
 		}
 	}
@@ -348,7 +348,7 @@ public class DialogDailyChallengeController : DialogController
 				// The token flies to the bar head only after the day's achieved animation finishes
 				// its last frame.
 				item.onLastFrameOfTurnToAchievedAnim = (DayItem a) => {
-					GameObject tokenClone = GameObject.Instantiate (item.transform.Find ("Token").gameObject, transform) as GameObject;
+					GameObject tokenClone = GameObject.Instantiate (item.transform.Find ("Token").gameObject, transform);
 					tokenClone.transform.position = item.transform.Find ("Token").position;
 					tokenClone.GetComponent<Image> ().enabled = true;
 					// The head position is refreshed before being read as the move target.

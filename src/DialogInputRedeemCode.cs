@@ -44,7 +44,7 @@ public class DialogInputRedeemCode : DialogController
             {
                 // extra must name a RedeemType exactly or Enum.Parse throws.
                 RedeemType type = (RedeemType)Enum.Parse(typeof(RedeemType), msg.extra);
-                GrantReward(type, (int)msg.arg2);
+                GrantReward(type, msg.arg2);
             }
             else
             {
