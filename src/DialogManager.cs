@@ -117,8 +117,7 @@ public class DialogManager : MonoBehaviour
 
 	public GameObject LoadDialog(string res)
 	{
-		GameObject prefab = Resources.Load<GameObject>("Prefabs/Dialogs/"+res);
-		return prefab;
+		return Resources.Load<GameObject>("Prefabs/Dialogs/"+res);
 	}
 
 	/// <summary>

@@ -37,11 +37,10 @@ public class ProgressBar : MonoBehaviour
               // Gives x relative to the bar's center: fill 0 maps to -width/2 and fill 1 maps to
               // +width/2. For a 200-wide bar at 0.25 fill, x is 50 - 100 = -50. The y value stays
               // 0.
-              Vector2 result = new Vector2
+              return new Vector2
               {
                      x = progressBar.rectTransform.rect.width * progressBar.fillAmount - progressBar.rectTransform.rect.width * 0.5f
               };
-              return result;
        }
 
        public void ForceUpdateHeadPosition()
