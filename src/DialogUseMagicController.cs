@@ -32,28 +32,27 @@ public class DialogUseMagicController : DialogController
         {
             this._textCount.text = this.stickCount.ToString();
         }
-        Text textMessage = this._textMessage;
         switch (this.type)
         {
             case DialogUseMagicController.Type.HintWatchVideoAndUseMagicStick:
-                textMessage.text = "NO USEFUL MOVE DETECTED. WATCH A SHORT VIDEO TO GET A FREE MAGIC STICK.";
+                this._textMessage.text = "NO USEFUL MOVE DETECTED. WATCH A SHORT VIDEO TO GET A FREE MAGIC STICK.";
                 this.btnPlayRewardVideo.gameObject.SetActive(true);
                 this.btnOk.gameObject.SetActive(false);
                 break;
             case DialogUseMagicController.Type.HintUseMagicStick:
-                textMessage.text = "NO USEFUL MOVE DETECTED. DO YOU WANT TO USE THE MAGIC STICK?";
+                this._textMessage.text = "NO USEFUL MOVE DETECTED. DO YOU WANT TO USE THE MAGIC STICK?";
                 this.btnPlayRewardVideo.gameObject.SetActive(false);
                 this.btnOk.gameObject.SetActive(true);
                 break;
             case DialogUseMagicController.Type.UserClickUsable:
-                textMessage.text = "USE MAGIC STICK TO DISCLOSE A POTENTIAL SOLUTION. USE IT NOW?";
+                this._textMessage.text = "USE MAGIC STICK TO DISCLOSE A POTENTIAL SOLUTION. USE IT NOW?";
                 this.btnPlayRewardVideo.gameObject.SetActive(false);
                 this.btnOk.gameObject.SetActive(true);
                 break;
             case DialogUseMagicController.Type.UserClickVideoUsable:
             // Both types show the same text and a video button.
             case DialogUseMagicController.Type.WingBoxWatchVideoAndGetMagicStick:
-                textMessage.text = "WATCH A SHORT VIDEO TO GET A FREE MAGIC STICK.";
+                this._textMessage.text = "WATCH A SHORT VIDEO TO GET A FREE MAGIC STICK.";
                 this.btnPlayRewardVideo.gameObject.SetActive(true);
                 this.btnOk.gameObject.SetActive(false);
                 break;
