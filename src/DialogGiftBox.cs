@@ -34,12 +34,12 @@ public class DialogGiftBox : DialogController
         {
             gift = Resources.Load<GameObject>("Prefabs/GiftBox/GiftCoin");
             // giftData must be a boxed int for coin gifts or the cast throws.
-            var num = (int)giftData;
+            var coins = (int)giftData;
             Transform numberRoot = gift.transform.Find("GiftCoin/CoinsNumber");
             // Only the child named exactly after the amount is shown, e.g. "50"; with no match no
             // number shows.
             for (int i = 0; i < numberRoot.childCount; i++)
-                numberRoot.GetChild(i).gameObject.SetActive(numberRoot.GetChild(i).gameObject.name == num.ToString());
+                numberRoot.GetChild(i).gameObject.SetActive(numberRoot.GetChild(i).gameObject.name == coins.ToString());
         }
         else
         {
@@ -63,7 +63,7 @@ public class DialogGiftBox : DialogController
 
     public void OnClickVideo()
     {
-        AdManager.GetInstance().ShowRewardedVideo(giftType == GiftType.Coins ? int.Parse("8") : int.Parse("9"));
+        AdManager.GetInstance().ShowRewardedVideo(giftType == GiftType.Coins ? int.Parse(StatCode.ENTRANCE_REWARDED_VIDEO_FROM_GIFT_BOX_COINS) : int.Parse(StatCode.ENTRANCE_REWARDED_VIDEO_FROM_GIFT_BOX_MAGIC));
         // The listener is added after the video is asked for and is removed only in OnDestroy.
         AdManager.GetInstance().AddRewardedVideoListener((state, arg2, arg3, arg4) =>
         {

@@ -24,7 +24,7 @@ public class DialogUseMagicController : DialogController
 
     protected override void Start()
     {
-        if (this.stickCount >= 16777215)
+        if (this.stickCount >= INFINITE_STICK_COUNT)
         {
             this._textCount.text = "∞";
         }
@@ -32,28 +32,27 @@ public class DialogUseMagicController : DialogController
         {
             this._textCount.text = this.stickCount.ToString();
         }
-        Text textMessage = this._textMessage;
         switch (this.type)
         {
             case DialogUseMagicController.Type.HintWatchVideoAndUseMagicStick:
-                textMessage.text = "NO USEFUL MOVE DETECTED. WATCH A SHORT VIDEO TO GET A FREE MAGIC STICK.";
+                this._textMessage.text = "NO USEFUL MOVE DETECTED. WATCH A SHORT VIDEO TO GET A FREE MAGIC STICK.";
                 this.btnPlayRewardVideo.gameObject.SetActive(true);
                 this.btnOk.gameObject.SetActive(false);
                 break;
             case DialogUseMagicController.Type.HintUseMagicStick:
-                textMessage.text = "NO USEFUL MOVE DETECTED. DO YOU WANT TO USE THE MAGIC STICK?";
+                this._textMessage.text = "NO USEFUL MOVE DETECTED. DO YOU WANT TO USE THE MAGIC STICK?";
                 this.btnPlayRewardVideo.gameObject.SetActive(false);
                 this.btnOk.gameObject.SetActive(true);
                 break;
             case DialogUseMagicController.Type.UserClickUsable:
-                textMessage.text = "USE MAGIC STICK TO DISCLOSE A POTENTIAL SOLUTION. USE IT NOW?";
+                this._textMessage.text = "USE MAGIC STICK TO DISCLOSE A POTENTIAL SOLUTION. USE IT NOW?";
                 this.btnPlayRewardVideo.gameObject.SetActive(false);
                 this.btnOk.gameObject.SetActive(true);
                 break;
             case DialogUseMagicController.Type.UserClickVideoUsable:
             // Both types show the same text and a video button.
             case DialogUseMagicController.Type.WingBoxWatchVideoAndGetMagicStick:
-                textMessage.text = "WATCH A SHORT VIDEO TO GET A FREE MAGIC STICK.";
+                this._textMessage.text = "WATCH A SHORT VIDEO TO GET A FREE MAGIC STICK.";
                 this.btnPlayRewardVideo.gameObject.SetActive(true);
                 this.btnOk.gameObject.SetActive(false);
                 break;
@@ -78,7 +77,7 @@ public class DialogUseMagicController : DialogController
         if (this.type == DialogUseMagicController.Type.UserClickVideoUsable || this.type == DialogUseMagicController.Type.HintWatchVideoAndUseMagicStick || this.type == DialogUseMagicController.Type.WingBoxWatchVideoAndGetMagicStick)
         {
             AdManager.GetInstance().AddRewardedVideoListener(new System.Action<AdManager.RewardedVideoState, int, int, string>(this.OnRewardedVideoCallback));
-            AdManager.GetInstance().ShowRewardedVideo((this.type != DialogUseMagicController.Type.WingBoxWatchVideoAndGetMagicStick) ? int.Parse("1") : int.Parse("3"));
+            AdManager.GetInstance().ShowRewardedVideo((this.type != DialogUseMagicController.Type.WingBoxWatchVideoAndGetMagicStick) ? int.Parse(StatCode.ENTRANCE_REWARDED_VIDEO_FROM_MAGIC_STICK) : int.Parse(StatCode.ENTRANCE_REWARDED_VIDEO_FROM_WING_BOX));
         }
         else
         {
