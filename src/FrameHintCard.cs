@@ -21,7 +21,7 @@ public class FrameHintCard : MonoBehaviour
     /// Creates the frame over the given objects: x and y halfway between the first and the last
     /// one, z in front of all of them. The returned object carries this component.
     /// </summary>
-    public static GameObject CreateGameObjectObject(List<GameObject> objects)
+    public static GameObject CreateGameObject(List<GameObject> objects)
     {
         Vector3 first = objects[0].transform.position;
         Vector3 last = objects[objects.Count - 1].transform.position;

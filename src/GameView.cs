@@ -989,7 +989,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             mHintObjects.Add(duplicateObj);
         }
         TakeUpCards(mHintObjects);
-        var selectedHighlight = FrameHintCard.CreateGameObjectObject(mHintObjects);
+        var selectedHighlight = FrameHintCard.CreateGameObject(mHintObjects);
         selectedHighlight.transform.parent = mHintObjects[0].transform;
 
         // The model is changed for a moment so GetCardTargetWorldPosition and GetCardPositionById
@@ -1039,7 +1039,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
         // card being moved.
         if (drawData.drawCount == 0)
         {
-            var deck0Obj = FrameHintCard.CreateGameObjectObject(new List<GameObject>
+            var deck0Obj = FrameHintCard.CreateGameObject(new List<GameObject>
                             {
                                 GetGameObjectAtColBase(new ColumnPosition(ContainerType.DECK, 0)),
                             });
@@ -1072,7 +1072,7 @@ public class GameView : MonoBehaviour, CardDragListenerDelegate
             duplicateObjList.Add(duplicateObj);
             TakeUpCards(duplicateObjList);
 
-            var highlight = FrameHintCard.CreateGameObjectObject(duplicateObjList);
+            var highlight = FrameHintCard.CreateGameObject(duplicateObjList);
             highlight.transform.parent = duplicateObjList[0].transform;
             mHintObjects.Add(duplicateObjList[0]);
             var deck1Obj = GetGameObjectAtColBase(new ColumnPosition(ContainerType.DECK, 1));
